@@ -62,6 +62,7 @@ namespace FishHunter
         public enum Sound_Packs
         {
             Silence,
+            Off = Silence,
             Default,
         }
     }

@@ -95,7 +95,7 @@ namespace FishHunter {
         }
 
         public void Draw(ShaderSpriteBatch spriteBatch, Texture2D distortMask, Texture2D sceneTexture2D, 
-            Vector2 Position, Color color, float causticStrength, float causticDensity)
+            Vector2 Position, Color color, float causticStrength, float causticDensity = 1.0f)
         {
             // Defaults to alpha blending.
             this.Draw(spriteBatch, distortMask,sceneTexture2D, Position,color,

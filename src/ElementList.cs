@@ -13,7 +13,7 @@ namespace FishHunter
         private int BeginIndex;
         private int EndIndex;
 
-        public ElementList(int elements, int showElements, int startPos)
+        public ElementList(int elements, int showElements, int startPos = 0)
         {
             Count = elements;
             ElementIndex = startPos;

@@ -19,6 +19,7 @@ namespace FishHunter
             ANGEL,          //3.
             SHARK,          //4.
             HERO,            //5.
+            GulfKilli = NORMAL,
         };
         public class SpeciesParams
         {

@@ -38,7 +38,7 @@ namespace FishHunter
             messages.Add(m);
         }
 
-        public static InfoBar AddInfoBar(int Width,string message, Vector2 startpos, Vector2 endpos, float time, Color _fontcolor, bool _textAnim, float _delay,bool onlyText)
+        public static InfoBar AddInfoBar(int Width,string message, Vector2 startpos, Vector2 endpos, float time, Color _fontcolor, bool _textAnim = true, float _delay = 0f, bool onlyText = false)
         {
             
             InfoBar info = new InfoBar(Width, onlyText);

@@ -25,13 +25,13 @@ namespace FishHunter
 
         public static readonly VertexElement[] VertexElements = new VertexElement[]
         {
-            new VertexElement( 0,  0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position,             0),
-            new VertexElement( 0, 12, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Normal,               0),
-            new VertexElement( 0, 24, VertexElementFormat.Color,   VertexElementMethod.Default, VertexElementUsage.Color,                0),
-            new VertexElement( 0, 28, VertexElementFormat.Single,  VertexElementMethod.Default, VertexElementUsage.TextureCoordinate,    0),
-            new VertexElement( 0, 32, VertexElementFormat.Single,  VertexElementMethod.Default, VertexElementUsage.TextureCoordinate,    1),
-            new VertexElement( 0, 36, VertexElementFormat.Single,  VertexElementMethod.Default, VertexElementUsage.TextureCoordinate,    2),
-            new VertexElement( 0, 40, VertexElementFormat.Single,  VertexElementMethod.Default, VertexElementUsage.TextureCoordinate,    3),
+            new VertexElement( 0, VertexElementFormat.Vector3, VertexElementUsage.Position,             0),
+            new VertexElement(12, VertexElementFormat.Vector3, VertexElementUsage.Normal,               0),
+            new VertexElement(24, VertexElementFormat.Color,   VertexElementUsage.Color,                0),
+            new VertexElement(28, VertexElementFormat.Single,  VertexElementUsage.TextureCoordinate,    0),
+            new VertexElement(32, VertexElementFormat.Single,  VertexElementUsage.TextureCoordinate,    1),
+            new VertexElement(36, VertexElementFormat.Single,  VertexElementUsage.TextureCoordinate,    2),
+            new VertexElement(40, VertexElementFormat.Single,  VertexElementUsage.TextureCoordinate,    3),
         };
 
         /// <summary>

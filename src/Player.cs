@@ -301,7 +301,7 @@ namespace FishHunter
                 FlashKill(true);
         }
 
-        public void FlashKill(bool killed)
+        public void FlashKill(bool killed = true)
         {
             if (killed)
             {

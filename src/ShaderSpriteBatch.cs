@@ -21,7 +21,12 @@ namespace FishHunter
             CENTER = 4,
             TOP = 8,
             BOTTOM = 16,
-            MIDDLE = 32
+            MIDDLE = 32,
+            ALIGN_LEFT = LEFT, AlignLeft = LEFT, Left = LEFT,
+            ALIGN_RIGHT = RIGHT, Right = RIGHT,
+            ALIGN_CENTER = CENTER, Center = CENTER,
+            AlignTop = TOP, VCenter = MIDDLE,
+            TopLeft = TOP | LEFT, TopRight = TOP | RIGHT, BottomRight = BOTTOM | RIGHT
         }
 
         /// <summary>
@@ -186,7 +191,7 @@ namespace FishHunter
             batch.Draw(texture, dstRect, srcRect, color, rotation, origin, effect, (float)layerDepth);
         }
 
-        public void Draw(Texture2D texture, Vector2 position, Rectangle srcRect, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effect, int layerDepth)
+        public void Draw(Texture2D texture, Vector2 position, Rectangle srcRect, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effect = SpriteEffects.None, int layerDepth = 0)
         {
             if (txtSize != null)
             {

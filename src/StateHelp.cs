@@ -24,6 +24,7 @@ namespace FishHunter
         Texture2D guiInfo;
         ElementList page;
         NavigationBar navigation;
+        Controller controllerOne;
         
         public StateHelp()
         {

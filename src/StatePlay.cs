@@ -17,6 +17,8 @@ namespace FishHunter
 
         public bool EvolveMode = false;
         private InfoBar gameOver;
+        private Controller playerInput;
+        private NavigationBar navigationBar;
 
         public StatePlay() : base()
         {

@@ -297,7 +297,7 @@ namespace FishHunter
         /// Adds at most one fish per call, and only when the pool is below _maxFish and SpawnTimer
         /// has gone negative; this method does not reset the timer.
         /// </summary>
-        public void SpawnFish( int _maxFish, Player p, float _minSize, float _maxSize, float sizeRatio, float predatorRatio )
+        public void SpawnFish( int _maxFish, Player p, float _minSize, float _maxSize, float sizeRatio = 0.8f, float predatorRatio = 0.4f )
         {
             if (GameObjectPool.fishPool.Count < _maxFish && SpawnTimer < 0)
             {
@@ -471,7 +471,7 @@ namespace FishHunter
                 {
                     // Alpha is 128 at SpeedFactor 1 and clamped to 255 from factor 2 upward.
                     byte alpha = (byte)MathHelper.Clamp(128 * player[i].SpeedFactor, 0, 255);
-                    batch.Draw(warp.Diffuse, player[i].Position, warp.Rect, new Color(255, 255, 255, alpha), 0f, warp.Origin, player[i].Size * player[i].SpeedFactor, player[i].Dir == -1 ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0);
+                    batch.Draw(warp.Diffuse, player[i].Position, warp.Rect, new Color((byte)255, (byte)255, (byte)255, alpha), 0f, warp.Origin, player[i].Size * player[i].SpeedFactor, player[i].Dir == -1 ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0);
                 }
             }
 

@@ -23,6 +23,8 @@ namespace FishHunter
         private bool gameRanking;
         private InfoBar joinBar;
         private Ranking ranking;
+        private Controller ctrl;
+        private NavigationBar navbar;
         protected int Round;
 
 

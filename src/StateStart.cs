@@ -222,13 +222,6 @@ namespace FishHunter
         BUY_SCREEN,
     }
 
-    public enum GameObjectType
-    {
-        PLAYER_FISH,
-        FISH,
-        DNA,
-    }
-
     /// <summary>
     /// Flag bits for button transitions. The combined values Pressed and Released match either the
     /// new or the held state.
@@ -242,5 +235,7 @@ namespace FishHunter
         Released_Hold = 0x0008,
         Pressed = Pressed_New | Pressed_Hold,
         Released = Released_New | Released_Hold,
+        PRESSED = Pressed_New, DownOne = Pressed_New, STATE_CLICKED = Pressed_New,
+        UP = Released_New, STATE_ON = Pressed,
     }
 }
