@@ -6,10 +6,10 @@ using Microsoft.Xna.Framework.Input;
 namespace FishHunter
 {
     /// <summary>
-    /// Reads only standard gamepads; other device types get a blank state, so they look like a pad
-    /// with nothing pressed.
+    /// Reads only standard gamepads; a port without one reads the keyboard mapping of
+    /// ControllerKeybMouse instead.
     /// </summary>
-    class ControllerPad : Controller
+    class ControllerPad : ControllerKeybMouse
     {
         GamePadType[] GamePadTypes = new GamePadType[] { GamePadType.GamePad };
         public ControllerPad(Game game)
@@ -32,7 +32,7 @@ namespace FishHunter
                 return GamePad.GetState(pIdx);
             }
             else
-                return blankGamePadState;
+                return base.GetControllerState(pIdx);
         }
 
         public override void Update(GameTime gameTime)

@@ -181,6 +181,7 @@ namespace FishHunter
                 if (XTrace.hasErrors())
                 {
                     Config.device.Clear(Color.TransparentBlack);
+                    drawTrace();
                 }
                 else
                 {
