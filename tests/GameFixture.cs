@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using FishHunter;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace FishHunter.Tests
+{
+    /// <summary>
+    /// One game for the whole run, on a thread of its own (its GL context lives there). Tests hand
+    /// their bodies to that thread with Run and step the game frame by frame, 1/30 s each, through
+    /// Game.RunOneFrame. Keys reach Keyboard.GetState as the platform would put them there.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        public const float FrameTime = 1f / 30f;
+
+        private readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        private readonly Thread thread;
+        private List<Keys> keys;
+        private Action pumpEvents;
+
+        public GameEngine Game;
+        public bool ExitRequested;
+
+        public GameFixture()
+        {
+            thread = new Thread(() =>
+            {
+                foreach (Action action in work.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            });
+            thread.Start();
+            Run(() =>
+            {
+                Game = new GameEngine();
+                Game.IsFixedTimeStep = true;
+                Game.TargetElapsedTime = TimeSpan.FromSeconds(FrameTime);
+                Game.Exiting += (s, e) => { ExitRequested = true; e.Cancel = true; };
+                Game.RunOneFrame();
+
+                // What the platform's own run loop does around each frame: show the window once,
+                // then handle its events (focus, size) before every frame.
+                Assembly monoGame = typeof(Microsoft.Xna.Framework.Game).Assembly;
+                ((Delegate)monoGame.GetType("Sdl+Window").GetField("Show").GetValue(null)).DynamicInvoke(Game.Window.Handle);
+                object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+                MethodInfo handleEvents = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
+                pumpEvents = () => handleEvents.Invoke(platform, null);
+                keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            });
+        }
+
+        /// <summary>
+        /// Runs the action on the game thread and waits for it; its exception fails the test.
+        /// </summary>
+        public void Run(Action action)
+        {
+            Exception error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (error != null)
+            {
+                throw new Exception(error.Message, error);
+            }
+        }
+
+        public GameStateManager States => GameObjectPool.StateManager;
+
+        public void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                pumpEvents();
+                Game.ResetElapsedTime();
+                Game.RunOneFrame();
+            }
+            Assert.Empty(XTrace.getErrors());
+        }
+
+        public void Seconds(float seconds)
+        {
+            Step((int)Math.Ceiling(seconds / FrameTime));
+        }
+
+        /// <summary>
+        /// Steps until the condition holds, failing after the given seconds of game time.
+        /// </summary>
+        public void StepUntil(Func<bool> condition, float seconds = 10f)
+        {
+            for (float t = 0; !condition(); t += FrameTime)
+            {
+                Assert.True(t < seconds, "timed out");
+                Step();
+            }
+        }
+
+        public void Hold(Keys key)
+        {
+            if (!keys.Contains(key))
+            {
+                keys.Add(key);
+            }
+        }
+
+        public void Release(Keys key)
+        {
+            keys.Remove(key);
+        }
+
+        /// <summary>
+        /// One frame down, one frame up.
+        /// </summary>
+        public void Tap(params Keys[] sequence)
+        {
+            foreach (Keys key in sequence)
+            {
+                Hold(key);
+                Step();
+                Release(key);
+                Step();
+            }
+        }
+
+        public void GoTo(GAME_STATES state)
+        {
+            keys.Clear();
+            States.ChangeState(state);
+            StepUntil(() => States.CurrentState == state);
+            Step();
+        }
+
+        /// <summary>
+        /// What the last frame drew, top row first.
+        /// </summary>
+        public Color[] Screen()
+        {
+            Color[] pixels = new Color[Config.ScreenWidth * Config.ScreenHeight];
+            Config.device.GetBackBufferData(pixels);
+            return pixels;
+        }
+
+        public void Dispose()
+        {
+            work.CompleteAdding();
+            thread.Join();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
