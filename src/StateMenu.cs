@@ -207,6 +207,7 @@ namespace FishHunter
             // is choosing a fish to play.
             StateFishCatalog state = (StateFishCatalog)GameObjectPool.StateManager.getState(GAME_STATES.CATALOG);
             state.SelectMode = true;
+            ((StatePlay)GameObjectPool.StateManager.getState(GAME_STATES.PLAY)).EvolveMode = false;
             GameObjectPool.StateManager.ChangeState(GAME_STATES.CATALOG);
         }
 

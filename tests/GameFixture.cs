@@ -13,8 +13,9 @@ namespace FishHunter.Tests
 {
     /// <summary>
     /// One game for the whole run, on a thread of its own (its GL context lives there). Tests hand
-    /// their bodies to that thread with Run and step the game frame by frame, 1/30 s each, through
-    /// Game.RunOneFrame. Keys reach Keyboard.GetState as the platform would put them there.
+    /// their bodies to that thread with Run and step the game frame by frame, 1/30 s of game time
+    /// each, through Game.RunOneFrame. Keys reach Keyboard.GetState as the platform would put them
+    /// there.
     /// </summary>
     public sealed class GameFixture : IDisposable
     {
@@ -24,6 +25,7 @@ namespace FishHunter.Tests
         private readonly Thread thread;
         private List<Keys> keys;
         private Action pumpEvents;
+        private readonly FieldInfo accumulated = typeof(Microsoft.Xna.Framework.Game).GetField("_accumulatedElapsedTime", BindingFlags.NonPublic | BindingFlags.Instance);
 
         public GameEngine Game;
         public bool ExitRequested;
@@ -86,10 +88,42 @@ namespace FishHunter.Tests
             for (int i = 0; i < frames; i++)
             {
                 pumpEvents();
+                // One frame's time is already due, so the frame runs at once with exactly that time.
                 Game.ResetElapsedTime();
+                accumulated.SetValue(Game, Game.TargetElapsedTime);
                 Game.RunOneFrame();
             }
-            Assert.Empty(XTrace.getErrors());
+            List<string> errors = XTrace.getErrors();
+            if (errors.Count > 0)
+            {
+                string first = errors[0];
+                errors.Clear();
+                Assert.Fail(first);
+            }
+        }
+
+        /// <summary>
+        /// Steps with no fish in the water but the given ones, so no random fish meets a player.
+        /// </summary>
+        public void StepWith(int frames, params Fish[] fish)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                GameObjectPool.fishPool.RemoveAll(f => Array.IndexOf(fish, f) < 0);
+                Step();
+            }
+        }
+
+        /// <summary>
+        /// A fish of the given species and size that stays where it is put.
+        /// </summary>
+        public static Fish Place(FishSprites.SpeciesType type, float size, Vector2 position)
+        {
+            Fish fish = GameObjectPool.Sprites.SpawnFish(type, size, 1f);
+            fish.Position = position;
+            fish.Speed = 0;
+            GameObjectPool.fishPool.Add(fish);
+            return fish;
         }
 
         public void Seconds(float seconds)
@@ -145,6 +179,54 @@ namespace FishHunter.Tests
         }
 
         /// <summary>
+        /// From the menu: up to the first item, across to the second column, down, then A.
+        /// </summary>
+        public void ChooseMenuItem(int item)
+        {
+            for (int i = 0; i < 9; i++)
+            {
+                Tap(Keys.Up);
+            }
+            if (item >= 5)
+            {
+                Tap(Keys.Right);
+            }
+            for (int i = 0; i < item % 5; i++)
+            {
+                Tap(Keys.Down);
+            }
+            Tap(Keys.Enter);
+        }
+
+        public T State<T>(GAME_STATES state) where T : GameState
+        {
+            return (T)States.getState(state);
+        }
+
+        public static T Get<T>(object owner, string field)
+        {
+            return (T)Find(owner, field).GetValue(owner);
+        }
+
+        public static void Set(object owner, string field, object value)
+        {
+            Find(owner, field).SetValue(owner, value);
+        }
+
+        private static FieldInfo Find(object owner, string field)
+        {
+            for (Type t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                if (f != null)
+                {
+                    return f;
+                }
+            }
+            throw new MissingFieldException(owner.GetType().Name, field);
+        }
+
+        /// <summary>
         /// What the last frame drew, top row first.
         /// </summary>
         public Color[] Screen()
@@ -158,6 +240,29 @@ namespace FishHunter.Tests
         {
             work.CompleteAdding();
             thread.Join();
+        }
+    }
+
+    /// <summary>
+    /// Four pads whose states a test sets; it takes GameObjectPool.ctrl's place for several players.
+    /// </summary>
+    public class ScriptedPad : Controller
+    {
+        public GamePadState[] States = new GamePadState[4];
+
+        public ScriptedPad()
+            : base(GameObjectPool.Game)
+        {
+        }
+
+        public void Set(PlayerIndex pad, params Buttons[] buttons)
+        {
+            States[(int)pad] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, buttons);
+        }
+
+        protected override GamePadState GetControllerState(PlayerIndex pIdx)
+        {
+            return States[(int)pIdx];
         }
     }
 

@@ -1,0 +1,147 @@
+using System.IO;
+using FishHunter;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace FishHunter.Tests
+{
+    [Collection("Game")]
+    public class PlayTests
+    {
+        private readonly GameFixture game;
+
+        public PlayTests(GameFixture fixture)
+        {
+            game = fixture;
+        }
+
+        private Player ThePlayer => GameFixture.Get<Player>(game.States.getState(GAME_STATES.PLAY), "player");
+
+        /// <summary>
+        /// Waits until the player can be hurt again after spawning.
+        /// </summary>
+        private Player Vulnerable()
+        {
+            Player player = ThePlayer;
+            game.StepWith(1);
+            while (player.Invulnerable)
+            {
+                game.StepWith(1);
+            }
+            return player;
+        }
+
+        /// <summary>
+        /// Puts fish of the given sizes on the player, one after the other, until it has eaten
+        /// them all.
+        /// </summary>
+        private void Eat(params float[] sizes)
+        {
+            Player player = Vulnerable();
+            foreach (float size in sizes)
+            {
+                Fish prey = GameFixture.Place(FishSprites.SpeciesType.NORMAL, size, player.Position + new Vector2(4, 3));
+                for (int i = 0; i < 10 && prey.Active; i++)
+                {
+                    game.StepWith(1, prey);
+                }
+                Assert.False(prey.Active);
+            }
+        }
+
+        private void Die()
+        {
+            Player player = Vulnerable();
+            Fish shark = GameFixture.Place(FishSprites.SpeciesType.SHARK, 1.2f, player.Position + new Vector2(4, 3));
+            for (int i = 0; i < 10 && !player.isDeath; i++)
+            {
+                game.StepWith(1, shark);
+            }
+            Assert.True(player.isDeath);
+            GameObjectPool.fishPool.Clear();
+        }
+
+        [Fact]
+        public void SingleGamePicksAnUnlockedFishEatsSmallerOnesAndDiesOnABiggerOne()
+        {
+            game.Run(() =>
+            {
+                Guide.SimulateTrialMode = true;
+                GameObjectPool.Sprites.GetSpecies(FishSprites.SpeciesType.NORMAL).param[1].Locked = true;
+                // As an earlier Evolve game leaves it.
+                game.State<StatePlay>(GAME_STATES.PLAY).EvolveMode = true;
+                game.GoTo(GAME_STATES.MENU);
+
+                game.ChooseMenuItem(0);
+                game.StepUntil(() => game.States.CurrentState == GAME_STATES.CATALOG);
+                Assert.False(game.State<StatePlay>(GAME_STATES.PLAY).EvolveMode);
+                ElementList cursor = GameFixture.Get<ElementList>(game.State<StateFishCatalog>(GAME_STATES.CATALOG), "index");
+                while (cursor.Index > 0)
+                {
+                    game.Tap(Keys.Left);
+                }
+                game.Tap(Keys.Right, Keys.Enter);
+                game.Step(3);
+                Assert.Equal(GAME_STATES.CATALOG, game.States.CurrentState);
+                game.Tap(Keys.Left, Keys.Enter);
+                game.StepUntil(() => game.States.CurrentState == GAME_STATES.PLAY);
+
+                Player player = ThePlayer;
+                Assert.Equal(FishSprites.SpeciesType.NORMAL, player.playerFish.type);
+                Assert.Equal(0, player.playerFish.Body);
+                Eat(0.2f);
+                Assert.True(player.Score > 0);
+                Assert.Equal(1, player.GetLevel);
+                Eat(0.2f);
+                Assert.Equal(2, player.GetLevel);
+                Assert.True(player.Size > 0.35f);
+
+                Die();
+                game.Tap(Keys.Enter);
+                Assert.False(player.isDeath);
+                Assert.Equal(0, player.Score);
+
+                Die();
+                game.Seconds(4f);
+                Assert.Equal(GAME_STATES.PLAY, game.States.CurrentState);
+                game.Tap(Keys.B);
+                game.StepUntil(() => game.States.CurrentState == GAME_STATES.MENU);
+            });
+        }
+
+        [Fact]
+        public void EvolveGrowsIntoTheNextFishAndADeathEntersTheHiScores()
+        {
+            game.Run(() =>
+            {
+                Guide.SimulateTrialMode = false;
+                FishSprites.Species normal = GameObjectPool.Sprites.GetSpecies(FishSprites.SpeciesType.NORMAL);
+                normal.param[1].Locked = false;
+                game.GoTo(GAME_STATES.MENU);
+
+                game.ChooseMenuItem(1);
+                game.StepUntil(() => game.States.CurrentState == GAME_STATES.PLAY);
+                Player player = ThePlayer;
+                Assert.Equal(0, player.playerFish.Body);
+
+                Eat(0.2f, 0.2f);
+                Assert.Equal(2, player.GetLevel);
+                Assert.Equal(1, player.playerFish.Body);
+
+                GameFixture.Place(FishSprites.SpeciesType.ANGEL, 1f, player.Position + new Vector2(4, 3));
+                game.StepWith(5, GameObjectPool.fishPool.ToArray());
+                int score = player.Score;
+                Assert.True(score > 1000);
+
+                Die();
+                game.StepUntil(() => game.States.CurrentState == GAME_STATES.HISCORE);
+                MemoryStream table = new MemoryStream();
+                game.State<StateHiScore>(GAME_STATES.HISCORE).Save(table);
+                Assert.Contains(player.Name, System.Text.Encoding.UTF8.GetString(table.ToArray()));
+                normal.param[1].Locked = true;
+            });
+        }
+    }
+}
