@@ -143,5 +143,129 @@ namespace FishHunter.Tests
                 normal.param[1].Locked = true;
             });
         }
+
+        [Fact]
+        public void StartPausesPlayAndResumesIt()
+        {
+            game.Run(() =>
+            {
+                game.GoTo(GAME_STATES.PLAY);
+                Fish fish = GameFixture.Place(FishSprites.SpeciesType.NORMAL, 0.2f, new Vector2(200, 100));
+                fish.Speed = 60;
+                game.Tap(Keys.F1);
+                Vector2 paused = fish.Position;
+                game.Step(5);
+                Assert.Equal(paused, fish.Position);
+                game.Tap(Keys.F1);
+                game.Step(2);
+                Assert.NotEqual(paused, fish.Position);
+                game.GoTo(GAME_STATES.MENU);
+            });
+        }
+
+        [Fact]
+        public void EatenFishBleedWhereItWasUntilTheBloodIsOld()
+        {
+            game.Run(() =>
+            {
+                game.GoTo(GAME_STATES.PLAY);
+                Player player = Vulnerable();
+                game.StepWith(1);
+                Point at = (player.Position + new Vector2(4, 3)).ToPoint();
+                Assert.Equal(0, RedPixelsAround(at));
+                Eat(0.3f);
+                Assert.True(RedPixelsAround(at) > 50);
+                game.StepWith((int)(1.8f / GameFixture.FrameTime));
+                Assert.Equal(0, RedPixelsAround(at));
+                game.GoTo(GAME_STATES.MENU);
+            });
+        }
+
+        private int RedPixelsAround(Point at)
+        {
+            Color[] screen = game.Screen();
+            int red = 0;
+            for (int y = at.Y - 60; y < at.Y + 60; y++)
+            {
+                for (int x = at.X - 60; x < at.X + 60; x++)
+                {
+                    Color c = screen[y * Config.ScreenWidth + x];
+                    if (c.R > 60 && c.R > 2 * c.G && c.R > 2 * c.B)
+                    {
+                        red++;
+                    }
+                }
+            }
+            return red;
+        }
+
+        [Fact]
+        public void MealsInTwoSecondsRaiseTheComboAndEnoughMealsGrowThePlayer()
+        {
+            game.Run(() =>
+            {
+                game.GoTo(GAME_STATES.PLAY);
+                Player player = ThePlayer;
+                int grown = 0;
+                Events.Add(new Event(Event.EventType.PLAYER_GROW, () => grown++));
+                Fish prey = GameFixture.Place(FishSprites.SpeciesType.NORMAL, 0.2f, new Vector2(-500, 0));
+
+                player.Feed(prey, 10, true);
+                player.Feed(prey, 10, true);
+                Assert.Equal(30, player.Score);
+                Assert.Equal(2, player.GetLevel);
+                Assert.Equal(1, grown);
+
+                game.StepWith((int)(2.1f / GameFixture.FrameTime));
+                player.Feed(prey, 10, true);
+                player.Feed(prey, 10, true);
+                Assert.Equal(60, player.Score);
+                Assert.Equal(2, player.GetLevel);
+                player.Feed(prey, 10, true);
+                Assert.Equal(3, player.GetLevel);
+                Assert.Equal(2, grown);
+                game.GoTo(GAME_STATES.MENU);
+            });
+        }
+
+        [Fact]
+        public void LeavingPlayInTheFullVersionSavesAndALoadRestoresUnlocksAndHiScores()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "fishhunter-save-" + System.Guid.NewGuid());
+            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+            game.Run(() =>
+            {
+                Guide.SimulateTrialMode = false;
+                game.GoTo(GAME_STATES.START);
+                game.Tap(Keys.F1);
+                game.StepUntil(() => game.States.CurrentState == GAME_STATES.MENU);
+                game.Step(2);
+                Assert.True(GameObjectPool.DeviceReady);
+
+                FishSprites.SpeciesParams nico = GameObjectPool.Sprites.GetSpecies(FishSprites.SpeciesType.NORMAL).param[3];
+                nico.Locked = false;
+                nico.DnaCollected = 3;
+                StateHiScore hiScores = game.State<StateHiScore>(GAME_STATES.HISCORE);
+                hiScores.SetScore("Saved", 9990);
+                game.GoTo(GAME_STATES.PLAY);
+                game.GoTo(GAME_STATES.MENU);
+                game.Step(2);
+                Assert.True(File.Exists(Path.Combine(folder, "Fish Hunter", GameObjectPool.SAVE_NAME)));
+
+                nico.Locked = true;
+                nico.DnaCollected = 0;
+                hiScores.SetScore("Unsaved", 9995);
+                GameObjectPool.ReLoad();
+                game.Step(2);
+                Assert.False(nico.Locked);
+                Assert.Equal(3, nico.DnaCollected);
+                MemoryStream table = new MemoryStream();
+                hiScores.Save(table);
+                string names = System.Text.Encoding.UTF8.GetString(table.ToArray());
+                Assert.Contains("Saved", names);
+                Assert.DoesNotContain("Unsaved", names);
+                nico.Locked = true;
+            });
+        }
     }
 }
