@@ -54,10 +54,12 @@ namespace FishHunter.Tests
                 Assert.Contains(first, GameObjectPool.songs);
 
                 // The next song is picked at random, so it may take a few presses to hear another.
+                // MonoGame's Ogg streaming can restart a song stopped while it fills its first
+                // buffers, so each press waits for the song to settle.
                 for (int i = 0; i < 10 && GameObjectPool.Audio.CurrentSong == first; i++)
                 {
+                    game.Seconds(2f);
                     game.Tap(Keys.T);
-                    game.Seconds(0.5f);
                 }
                 Assert.NotEqual(first, GameObjectPool.Audio.CurrentSong);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
