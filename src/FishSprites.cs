@@ -167,7 +167,6 @@ namespace FishHunter
 
             //-------------
 
-            InitEvents();
             // set a flag that this is already created
             instance = true;
         
