@@ -242,7 +242,8 @@ def font(file_name, size):
     body += uleb(3) + i32(len(cells)) + b''.join(struct.pack('<4i', *cell) for cell in cells)
     body += uleb(3) + i32(len(cells)) + b''.join(struct.pack('<4i', 0, 0, w, h) for (_, _, w, h) in cells)
     body += uleb(5) + i32(len(chars)) + b''.join(c.encode('ascii') for c in chars)
-    body += i32(line) + struct.pack('<f', 0)
+    # Lines advance by the font size, a little less than a glyph cell, as the layouts expect.
+    body += i32(size) + struct.pack('<f', 0)
     body += uleb(7) + i32(len(cells)) + b''.join(struct.pack('<3f', 0, w, 0) for (_, _, w, _) in cells)
     body += b'\x01' + b'?'
     return xnb(READER_FONT, body)
