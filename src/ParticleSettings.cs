@@ -46,6 +46,9 @@ namespace FishHunter
         /// </summary>
         public Color EndColor = Color.White;
 
+        /// <summary>
+        /// Set by the subclasses for a shader; the colour computed on the CPU does not use it.
+        /// </summary>
         public float SaturateFactor = 1;
 
         /// <summary>
