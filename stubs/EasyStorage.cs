@@ -11,7 +11,6 @@ namespace EasyStorage
     public enum SaveDeviceEventResponse
     {
         Prompt,
-        Force,
         Ignore,
     }
 

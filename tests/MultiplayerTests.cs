@@ -65,11 +65,11 @@ namespace FishHunter.Tests
             game.StepWith(1);
         }
 
-        private void Leave(GameFixture fixture, Controller original)
+        private void Leave(Controller original)
         {
             GameObjectPool.ctrl = original;
             GameFixture.Set(match, "ctrl", original);
-            fixture.GoTo(GAME_STATES.MENU);
+            game.GoTo(GAME_STATES.MENU);
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace FishHunter.Tests
                 Press(PlayerIndex.Two);
                 Assert.False(GameFixture.Get<bool>(match, "gameRanking"));
                 Assert.Equal(2, GameFixture.Get<int>(match, "Round"));
-                Leave(game, original);
+                Leave(original);
             });
         }
 
@@ -161,7 +161,7 @@ namespace FishHunter.Tests
                 Press(PlayerIndex.One, PlayerIndex.Two);
                 Assert.True(GameFixture.Get<bool>(match, "gameRanking"));
                 Assert.Equal(10, GameFixture.Get<int>(match, "Round"));
-                Leave(game, original);
+                Leave(original);
             });
         }
     }
