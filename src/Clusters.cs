@@ -154,9 +154,7 @@ namespace FishHunter
             // Top left corner
             int x = rect.X / Width;
             int y = rect.Y / Height;
-            // The test x > 0 and y > 0 skips row 0 and column 0 for the corner cells. Only the
-            // home-cell step at the end can add those cells.
-            if ((x > 0) && (x < SizeX) && (y > 0) && (y < SizeY))
+            if ((x >= 0) && (x < SizeX) && (y >= 0) && (y < SizeY))
             {
                 cluster = clusters[x, y];
                 cluster.objects.Add(e);
@@ -171,7 +169,7 @@ namespace FishHunter
             if (x != x2)
             {
                 x = x2;
-                if ((x > 0) && (x < SizeX) && (y > 0) && (y < SizeY))
+                if ((x >= 0) && (x < SizeX) && (y >= 0) && (y < SizeY))
                 {
                     cluster = clusters[x, y];
                     if (!Clusters.Contains(cluster))
@@ -189,7 +187,7 @@ namespace FishHunter
             {
                 y = y2;
                 x = x2;
-                if ((x > 0) && (x < SizeX) && (y > 0) && (y < SizeY))
+                if ((x >= 0) && (x < SizeX) && (y >= 0) && (y < SizeY))
                 {
                     cluster = clusters[x, y];
                     if (!Clusters.Contains(cluster))
@@ -208,7 +206,7 @@ namespace FishHunter
             if (x != x2)
             {
                 x = x2;
-                if ((x > 0) && (x < SizeX) && (y > 0) && (y < SizeY))
+                if ((x >= 0) && (x < SizeX) && (y >= 0) && (y < SizeY))
                 {
                     cluster = clusters[x, y];
                     if (!Clusters.Contains(cluster))

@@ -104,8 +104,9 @@ namespace FishHunter
             p.Duration = (float)settings.Duration.TotalSeconds * (1 + settings.DurationRandomness * (float)random.NextDouble());
             p.Angle = angle;
             p.RotateSpeed = MathHelper.Lerp(settings.MinRotateSpeed, settings.MaxRotateSpeed, (float)random.NextDouble());
-            p.StartSize = scale * MathHelper.Lerp(settings.MinStartSize, settings.MaxStartSize, (float)random.NextDouble());
-            p.EndSize = scale * MathHelper.Lerp(settings.MinEndSize, settings.MaxEndSize, (float)random.NextDouble());
+            float size = (float)random.NextDouble();
+            p.StartSize = scale * MathHelper.Lerp(settings.MinStartSize, settings.MaxStartSize, size);
+            p.EndSize = scale * MathHelper.Lerp(settings.MinEndSize, settings.MaxEndSize, size);
             p.TexID = (int)MathHelper.Clamp(textureIndex, 0, textures.Count - 1);
             particles.Add(p);
         }

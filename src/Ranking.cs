@@ -218,10 +218,10 @@ namespace FishHunter
         Texture2D medalBronze;
         Texture2D table;
         /// <summary>
-        /// Filled by index in SetData; it must be assigned with at least as many slots as there are
-        /// non-null players.
+        /// The joined players in join order, filled by index in SetData. It is the ranking's own
+        /// array, so the game's player slots stay as they are.
         /// </summary>
-        public Player[] players;
+        public Player[] players = new Player[4];
         /// <summary>
         /// One array per round, each holding that round's points per player in list order.
         /// </summary>

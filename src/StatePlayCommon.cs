@@ -333,7 +333,7 @@ namespace FishHunter
                             f.Layer = 0;
                             f.Position = mainFish.Position + pos;
                             f.Speed = mainFish.Speed;
-                            f.SetTurn(f.Turn);
+                            f.SetTurn(mainFish.Turn);
                             f.Body = mainFish.Body;
                             f.Head = mainFish.Head;
                             f.Tail = mainFish.Tail;
@@ -409,7 +409,7 @@ namespace FishHunter
                             f.Layer = 0;
                             f.Position = mainFish.Position + pos;
                             f.Speed = mainFish.Speed;
-                            f.SetTurn(f.Turn);
+                            f.SetTurn(mainFish.Turn);
                             f.Body = mainFish.Body;
                             f.Head = mainFish.Head;
                             f.Tail = mainFish.Tail;
@@ -502,8 +502,8 @@ namespace FishHunter
         }
 
         /// <summary>
-        /// Counts the other living players that this player outranks: a lower level, or otherwise a
-        /// type this player can eat.
+        /// Counts the other living players that this player outranks: a lower level, or at an equal
+        /// level a type this player can eat.
         /// </summary>
         public void AssignSizeMarkers( Player p, Player[] _plys )
         {
@@ -520,7 +520,7 @@ namespace FishHunter
                     {
                         nBiggerFish++;
                     }
-                    else if ( CanIEatYou(_plys[i].playerFish, p.playerFish ) )
+                    else if ( _plys[i].GetLevel == p.GetLevel && CanIEatYou(_plys[i].playerFish, p.playerFish ) )
                     {
                         nBiggerFish++;
                     }

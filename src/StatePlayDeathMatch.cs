@@ -206,9 +206,6 @@ namespace FishHunter
 
             if (gameRanking)
             {
-                // The ranking gets the live player array each frame, so it shows changes to state
-                // made during ranking, such as Ready toggles.
-                ranking.players = player;
                 ranking.SetData(player, Round);
                 ranking.Draw(GameObjectPool.SpriteBatch);
                 navbar.Draw(GameObjectPool.SpriteBatch);

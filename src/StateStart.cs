@@ -223,8 +223,8 @@ namespace FishHunter
     }
 
     /// <summary>
-    /// Flag bits for button transitions. The combined values Pressed and Released match either the
-    /// new or the held state.
+    /// Flag bits for button transitions. Pressed matches a new press only; Released and STATE_ON
+    /// match either the new or the held state.
     /// </summary>
     [FlagsAttribute]
     public enum ButtonStateExt : short
@@ -233,9 +233,9 @@ namespace FishHunter
         Pressed_Hold = 0x0002,
         Released_New = 0x0004,
         Released_Hold = 0x0008,
-        Pressed = Pressed_New | Pressed_Hold,
+        Pressed = Pressed_New,
         Released = Released_New | Released_Hold,
         PRESSED = Pressed_New, DownOne = Pressed_New, STATE_CLICKED = Pressed_New,
-        UP = Released_New, STATE_ON = Pressed,
+        UP = Released_New, STATE_ON = Pressed_New | Pressed_Hold,
     }
 }
