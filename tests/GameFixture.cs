@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using FishHunter;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -79,6 +80,26 @@ namespace FishHunter.Tests
             {
                 throw new Exception(error.Message, error);
             }
+        }
+
+        /// <summary>
+        /// Run, in the trial or the full version as asked; the mode is put back afterwards.
+        /// </summary>
+        public void RunInTrial(bool trial, Action action)
+        {
+            Run(() =>
+            {
+                bool before = Guide.SimulateTrialMode;
+                Guide.SimulateTrialMode = trial;
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    Guide.SimulateTrialMode = before;
+                }
+            });
         }
 
         public GameStateManager States => GameObjectPool.StateManager;

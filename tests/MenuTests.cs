@@ -34,9 +34,8 @@ namespace FishHunter.Tests
         [Fact]
         public void TrialMenuOffersTheFullVersionAndTheBuyScreenStaysInTrial()
         {
-            game.Run(() =>
+            game.RunInTrial(true, () =>
             {
-                Guide.SimulateTrialMode = true;
                 game.GoTo(GAME_STATES.MENU);
                 StateMenu menu = game.State<StateMenu>(GAME_STATES.MENU);
                 for (int item = 1; item <= 4; item++)
@@ -54,6 +53,34 @@ namespace FishHunter.Tests
                 game.Step(3);
                 Assert.True(Guide.IsTrialMode);
                 Assert.Equal(GAME_STATES.BUY_SCREEN, game.States.CurrentState);
+                BackToMenu();
+            });
+        }
+
+        [Fact]
+        public void AKeyHeldForSeveralFramesActsOnce()
+        {
+            game.Run(() =>
+            {
+                game.GoTo(GAME_STATES.MENU);
+                SMenu menu = GameFixture.Get<SMenu>(game.State<StateMenu>(GAME_STATES.MENU), "menu");
+                menu.SetIndex(0);
+                game.Hold(Keys.Down);
+                game.Step(5);
+                game.Release(Keys.Down);
+                game.Step();
+                Assert.Equal(1, menu.GetIndex);
+
+                // Enter on Single, held on into the catalogue, does not also pick its first fish.
+                GameFixture.Get<ElementList>(game.State<StateFishCatalog>(GAME_STATES.CATALOG), "index")?.SetIndex(0);
+                menu.SetIndex(0);
+                game.Hold(Keys.Enter);
+                game.StepUntil(() => game.States.CurrentState == GAME_STATES.CATALOG);
+                game.Step(5);
+                game.Release(Keys.Enter);
+                game.Step();
+                Assert.Equal(GAME_STATES.CATALOG, game.States.CurrentState);
+                Assert.True(game.State<StateFishCatalog>(GAME_STATES.CATALOG).SelectMode);
                 BackToMenu();
             });
         }
@@ -103,9 +130,8 @@ namespace FishHunter.Tests
         [Fact]
         public void AquariumFishSwimUntilB()
         {
-            game.Run(() =>
+            game.RunInTrial(false, () =>
             {
-                Guide.SimulateTrialMode = false;
                 Open(4, GAME_STATES.AQUARIUM);
                 game.Seconds(1f);
                 Fish fish = GameObjectPool.fishPool[0];

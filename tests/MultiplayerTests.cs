@@ -1,7 +1,6 @@
 using System;
 using FishHunter;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -20,12 +19,12 @@ namespace FishHunter.Tests
         }
 
         /// <summary>
-        /// Opens the mode from the menu with scripted pads in GameObjectPool.ctrl's place, joins
-        /// pads One and Two with A and waits out the countdown and the spawn blink.
+        /// Opens the mode from the menu (of the full version) with scripted pads in
+        /// GameObjectPool.ctrl's place, joins pads One and Three with A and waits out the countdown
+        /// and the spawn blink. Returns the two players.
         /// </summary>
         private Player[] Join(int menuItem, GAME_STATES mode)
         {
-            Guide.SimulateTrialMode = false;
             game.GoTo(GAME_STATES.MENU);
             game.ChooseMenuItem(menuItem);
             game.StepUntil(() => game.States.CurrentState == mode);
@@ -35,10 +34,11 @@ namespace FishHunter.Tests
             // The round's ranking reads the pad the state took when it was built.
             GameFixture.Set(match, "ctrl", pads);
 
-            Press(PlayerIndex.One, PlayerIndex.Two);
-            Player[] players = GameFixture.Get<Player[]>(match, "player");
+            Press(PlayerIndex.One, PlayerIndex.Three);
+            Player[] slots = GameFixture.Get<Player[]>(match, "player");
+            Assert.Null(slots[1]);
+            Player[] players = { slots[0], slots[2] };
             Assert.True(players[0].Active && players[1].Active);
-            Assert.Null(players[2]);
             game.StepWith(30);
             Assert.False(GameFixture.Get<bool>(match, "gameStarted"));
             game.StepUntil(() => GameFixture.Get<bool>(match, "gameStarted"));
@@ -95,7 +95,7 @@ namespace FishHunter.Tests
         public void CoopPlayersJoinDoNotEatEachOtherAndAllReadyStartsTheNextRound()
         {
             Controller original = GameObjectPool.ctrl;
-            game.Run(() =>
+            game.RunInTrial(false, () =>
             {
                 Player[] players = Join(2, GAME_STATES.COOPMODE);
                 players[0].Feed(GameFixture.Place(FishSprites.SpeciesType.NORMAL, 0.2f, new Vector2(-500, 0)), 1, true);
@@ -113,7 +113,7 @@ namespace FishHunter.Tests
 
                 Press(PlayerIndex.One);
                 Assert.True(GameFixture.Get<bool>(match, "gameRanking"));
-                Press(PlayerIndex.Two);
+                Press(PlayerIndex.Three);
                 Assert.False(GameFixture.Get<bool>(match, "gameRanking"));
                 Assert.Equal(2, GameFixture.Get<int>(match, "Round"));
                 Leave(original);
@@ -124,7 +124,7 @@ namespace FishHunter.Tests
         public void DeathMatchScoresKillsAndDeathsOverThreeLivesForTenRounds()
         {
             Controller original = GameObjectPool.ctrl;
-            game.Run(() =>
+            game.RunInTrial(false, () =>
             {
                 Player[] players = Join(3, GAME_STATES.DEATH_MATCH);
                 Player hunter = players[0], prey = players[1];
@@ -158,9 +158,34 @@ namespace FishHunter.Tests
                 // As if this were the tenth round's ranking.
                 GameFixture.Set(match, "Round", 10);
                 GameFixture.Set(GameFixture.Get<Ranking>(match, "ranking"), "round", 10);
-                Press(PlayerIndex.One, PlayerIndex.Two);
+                Press(PlayerIndex.One, PlayerIndex.Three);
                 Assert.True(GameFixture.Get<bool>(match, "gameRanking"));
                 Assert.Equal(10, GameFixture.Get<int>(match, "Round"));
+                Leave(original);
+            });
+        }
+
+        [Fact]
+        public void SizeDotsCountOpponentsOfALowerLevelOrOfALowerSpeciesAtTheSameLevel()
+        {
+            Controller original = GameObjectPool.ctrl;
+            game.RunInTrial(false, () =>
+            {
+                Player[] players = Join(3, GAME_STATES.DEATH_MATCH);
+                Player big = players[0], small = players[1];
+                FishSprites.SpeciesType bigType = big.playerFish.type, smallType = small.playerFish.type;
+                big.playerFish.type = FishSprites.SpeciesType.NORMAL2;
+                small.playerFish.type = FishSprites.SpeciesType.NORMAL;
+                game.StepWith(1);
+                Assert.Equal(1, GameFixture.Get<int>(big, "sizeMarkers"));
+
+                small.Feed(GameFixture.Place(FishSprites.SpeciesType.NORMAL, 0.2f, new Vector2(-500, 0)), 1, false);
+                small.Feed(GameFixture.Place(FishSprites.SpeciesType.NORMAL, 0.2f, new Vector2(-500, 0)), 1, false);
+                game.StepWith(1);
+                Assert.Equal(0, GameFixture.Get<int>(big, "sizeMarkers"));
+                Assert.Equal(1, GameFixture.Get<int>(small, "sizeMarkers"));
+                big.playerFish.type = bigType;
+                small.playerFish.type = smallType;
                 Leave(original);
             });
         }

@@ -66,9 +66,8 @@ namespace FishHunter.Tests
         [Fact]
         public void SingleGamePicksAnUnlockedFishEatsSmallerOnesAndDiesOnABiggerOne()
         {
-            game.Run(() =>
+            game.RunInTrial(true, () =>
             {
-                Guide.SimulateTrialMode = true;
                 GameObjectPool.Sprites.GetSpecies(FishSprites.SpeciesType.NORMAL).param[1].Locked = true;
                 // As an earlier Evolve game leaves it.
                 game.State<StatePlay>(GAME_STATES.PLAY).EvolveMode = true;
@@ -114,9 +113,8 @@ namespace FishHunter.Tests
         [Fact]
         public void EvolveGrowsIntoTheNextFishAndADeathEntersTheHiScores()
         {
-            game.Run(() =>
+            game.RunInTrial(false, () =>
             {
-                Guide.SimulateTrialMode = false;
                 FishSprites.Species normal = GameObjectPool.Sprites.GetSpecies(FishSprites.SpeciesType.NORMAL);
                 normal.param[1].Locked = false;
                 game.GoTo(GAME_STATES.MENU);
@@ -141,6 +139,25 @@ namespace FishHunter.Tests
                 game.State<StateHiScore>(GAME_STATES.HISCORE).Save(table);
                 Assert.Contains(player.Name, System.Text.Encoding.UTF8.GetString(table.ToArray()));
                 normal.param[1].Locked = true;
+            });
+        }
+
+        [Fact]
+        public void AFishReachingIntoTheTopLeftCellOfTheCollisionGridMeetsThePlayerThere()
+        {
+            game.Run(() =>
+            {
+                game.GoTo(GAME_STATES.PLAY);
+                Player player = Vulnerable();
+                // Cells are 320 by 180: the player is in cell (0,0), the shark's centre in (1,0).
+                player.Position = new Vector2(270, 90);
+                Fish shark = GameFixture.Place(FishSprites.SpeciesType.SHARK, 1.2f, new Vector2(330, 90));
+                for (int i = 0; i < 10 && !player.isDeath; i++)
+                {
+                    game.StepWith(1, shark);
+                }
+                Assert.True(player.isDeath);
+                game.GoTo(GAME_STATES.MENU);
             });
         }
 
@@ -200,6 +217,46 @@ namespace FishHunter.Tests
         }
 
         [Fact]
+        public void StarsKeepTheirSize()
+        {
+            game.Run(() =>
+            {
+                StarParticleSystem stars = GameFixture.Get<StarParticleSystem>(game.State<StatePlay>(GAME_STATES.PLAY), "stars");
+                for (int i = 0; i < 10; i++)
+                {
+                    stars.AddParticle(Vector3.Zero, Vector3.Zero);
+                }
+                foreach (object star in GameFixture.Get<System.Collections.IList>(stars, "particles"))
+                {
+                    Assert.Equal(GameFixture.Get<float>(star, "StartSize"), GameFixture.Get<float>(star, "EndSize"));
+                }
+            });
+        }
+
+        [Fact]
+        public void AFishSchoolSwimsTheLeadersWay()
+        {
+            game.Run(() =>
+            {
+                game.GoTo(GAME_STATES.PLAY);
+                StatePlay play = game.State<StatePlay>(GAME_STATES.PLAY);
+                // A school is one spawn in about thirty of small fish.
+                for (int i = 0; i < 1000 && GameObjectPool.fishPool.Count < 2; i++)
+                {
+                    GameObjectPool.fishPool.Clear();
+                    GameFixture.Set(play, "SpawnTimer", -1f);
+                    play.SpawnFish(20, ThePlayer, 0.2f, 0.3f);
+                }
+                Assert.InRange(GameObjectPool.fishPool.Count, 7, 12);
+                foreach (Fish fish in GameObjectPool.fishPool)
+                {
+                    Assert.Equal(GameObjectPool.fishPool[0].Turn, fish.Turn);
+                }
+                game.GoTo(GAME_STATES.MENU);
+            });
+        }
+
+        [Fact]
         public void MealsInTwoSecondsRaiseTheComboAndEnoughMealsGrowThePlayer()
         {
             game.Run(() =>
@@ -232,40 +289,53 @@ namespace FishHunter.Tests
         public void LeavingPlayInTheFullVersionSavesAndALoadRestoresUnlocksAndHiScores()
         {
             string folder = Path.Combine(Path.GetTempPath(), "fishhunter-save-" + System.Guid.NewGuid());
+            string before = System.Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
-            game.Run(() =>
+            try
             {
-                Guide.SimulateTrialMode = false;
-                game.GoTo(GAME_STATES.START);
-                game.Tap(Keys.F1);
-                game.StepUntil(() => game.States.CurrentState == GAME_STATES.MENU);
-                game.Step(2);
-                Assert.True(GameObjectPool.DeviceReady);
+                game.RunInTrial(false, () =>
+                {
+                    game.GoTo(GAME_STATES.START);
+                    game.Tap(Keys.F1);
+                    game.StepUntil(() => game.States.CurrentState == GAME_STATES.MENU);
+                    game.Step(2);
+                    Assert.True(GameObjectPool.DeviceReady);
 
-                FishSprites.SpeciesParams nico = GameObjectPool.Sprites.GetSpecies(FishSprites.SpeciesType.NORMAL).param[3];
-                nico.Locked = false;
-                nico.DnaCollected = 3;
-                StateHiScore hiScores = game.State<StateHiScore>(GAME_STATES.HISCORE);
-                hiScores.SetScore("Saved", 9990);
-                game.GoTo(GAME_STATES.PLAY);
-                game.GoTo(GAME_STATES.MENU);
-                game.Step(2);
-                Assert.True(File.Exists(Path.Combine(folder, "Fish Hunter", GameObjectPool.SAVE_NAME)));
+                    FishSprites.SpeciesParams nico = GameObjectPool.Sprites.GetSpecies(FishSprites.SpeciesType.NORMAL).param[3];
+                    nico.Locked = false;
+                    nico.DnaCollected = 3;
+                    StateHiScore hiScores = game.State<StateHiScore>(GAME_STATES.HISCORE);
+                    hiScores.SetScore("Saved", 9990);
+                    game.GoTo(GAME_STATES.PLAY);
+                    game.GoTo(GAME_STATES.MENU);
+                    game.Step(2);
+                    Assert.True(File.Exists(Path.Combine(folder, "Fish Hunter", GameObjectPool.SAVE_NAME)));
 
-                nico.Locked = true;
-                nico.DnaCollected = 0;
-                hiScores.SetScore("Unsaved", 9995);
-                GameObjectPool.ReLoad();
-                game.Step(2);
-                Assert.False(nico.Locked);
-                Assert.Equal(3, nico.DnaCollected);
-                MemoryStream table = new MemoryStream();
-                hiScores.Save(table);
-                string names = System.Text.Encoding.UTF8.GetString(table.ToArray());
-                Assert.Contains("Saved", names);
-                Assert.DoesNotContain("Unsaved", names);
-                nico.Locked = true;
-            });
+                    nico.Locked = true;
+                    nico.DnaCollected = 0;
+                    hiScores.SetScore("Unsaved", 9995);
+                    GameObjectPool.ReLoad();
+                    game.Step(2);
+                    Assert.False(nico.Locked);
+                    Assert.Equal(3, nico.DnaCollected);
+                    MemoryStream table = new MemoryStream();
+                    hiScores.Save(table);
+                    string names = System.Text.Encoding.UTF8.GetString(table.ToArray());
+                    Assert.Contains("Saved", names);
+                    Assert.DoesNotContain("Unsaved", names);
+                    nico.Locked = true;
+                });
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", before);
+                // The save device still points at the folder removed here.
+                GameObjectPool.DeviceReady = false;
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
         }
     }
 }
