@@ -105,8 +105,8 @@ namespace FishHunter
 
         public void UnloadContentMusic()
         {
-            _contentMusic.Unload();
             MediaPlayer.Stop();
+            _contentMusic.Unload();
             _songs.Clear();
             _currentSong = null;
         }

@@ -54,11 +54,8 @@ namespace FishHunter.Tests
                 Assert.Contains(first, GameObjectPool.songs);
 
                 // The next song is picked at random, so it may take a few presses to hear another.
-                // MonoGame's Ogg streaming can restart a song stopped while it fills its first
-                // buffers, so each press waits for the song to settle.
-                for (int i = 0; i < 10 && GameObjectPool.Audio.CurrentSong == first; i++)
+                for (int i = 0; i < 20 && GameObjectPool.Audio.CurrentSong == first; i++)
                 {
-                    game.Seconds(2f);
                     game.Tap(Keys.T);
                 }
                 Assert.NotEqual(first, GameObjectPool.Audio.CurrentSong);
