@@ -109,6 +109,7 @@ namespace FishHunter
             _contentMusic.Unload();
             _songs.Clear();
             _currentSong = null;
+            CurrentSong = null;
         }
 
         /// <summary>
@@ -132,8 +133,8 @@ namespace FishHunter
                     MediaPlayer.Stop();
 
                 // TryGetValue leaves _currentSong null on a miss, and the previous song was
-                // already stopped, so an unknown name throws with no song set while CurrentSong
-                // still holds the old name.
+                // already stopped, so an unknown name throws with no song set and no name current.
+                CurrentSong = null;
                 if (!_songs.TryGetValue(songName, out _currentSong))
                     throw new ArgumentException(string.Format("Song '{0}' not found", songName));
 
@@ -177,12 +178,14 @@ namespace FishHunter
         public void StopSong()
         {
             // Only calls Stop when MediaPlayer is actually playing or paused; clearing the flag
-            // keeps ResumeSong from resuming a stopped song.
+            // keeps ResumeSong from resuming a stopped song. No song is current afterwards, so
+            // PlaySong can start it again.
             if (_currentSong != null && MediaPlayer.State != MediaState.Stopped)
             {
                 MediaPlayer.Stop();
                 _isPausedMusic = false;
             }
+            CurrentSong = null;
         }
 
         public void FadeSong(float targetVolume, TimeSpan duration)
@@ -239,17 +242,15 @@ namespace FishHunter
 
                 if (sei[i] == null || sei[i].State == SoundState.Stopped)
                 {
-                    // Volume, pitch, pan and loop are set only when the instance is first created;
-                    // a reused slot keeps the settings of its first call, so later arguments for
-                    // that slot are ignored.
+                    // A reused slot takes this call's volume, pitch, pan and loop.
                     if (sei[i] == null)
                     {
                         sei[i] = sound.CreateInstance();
-                        sei[i].Volume = volume;
-                        sei[i].Pitch = pitch;
-                        sei[i].Pan = pan;
-                        sei[i].IsLooped = loop;
                     }
+                    sei[i].Volume = volume;
+                    sei[i].Pitch = pitch;
+                    sei[i].Pan = pan;
+                    sei[i].IsLooped = loop;
 
                     sei[i].Play();
                     sounds.index++;
@@ -298,15 +299,14 @@ namespace FishHunter
                 var sei = _soundsInstances[soundName].sei;
                 for (int i = 0; i < sei.Length; i++)
                 {
-                    if (sei[i] != null)
+                    if (sei[i] != null && sei[i].State == SoundState.Paused)
                     {
                         sei[i].Resume();
                     }
                 }
             }
 
-            // Resume is called on every created instance, including ones that were stopped before
-            // the pause.
+            // Only paused instances resume; ones that had stopped before the pause stay stopped.
             _isPausedSound = false;
         }
 

@@ -8,8 +8,8 @@ using Microsoft.Xna.Framework.Audio;
 namespace FishHunter
 {
     /// <summary>
-    /// Sorts players by level from highest to lowest. Null compares as less than everything except
-    /// another null.
+    /// Sorts players by level from highest to lowest. Null ranks below every player, so it sorts
+    /// last.
     /// </summary>
     public class CmpPlayerSize : IComparer<Player>
     {
@@ -18,7 +18,7 @@ namespace FishHunter
             if (x == null)
             {
                 if (y == null) return 0;
-                else return -1;
+                else return 1;
             }
             else if (y == null)
                 return -1;

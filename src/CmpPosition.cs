@@ -16,9 +16,9 @@ namespace FishHunter
                 }
                 else
                 {
-                    // A null x sorts before a non-null y here, and a non-null x also sorts before
-                    // a null y, so nulls do not get one consistent place.
-                    return -1;
+                    // A null x sorts after a non-null y, and a non-null x before a null y, so
+                    // nulls go last.
+                    return 1;
                 }
             }
             else

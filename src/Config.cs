@@ -29,9 +29,9 @@ namespace FishHunter
 
         /// <summary>
         /// Sets the safe area from a percent margin. The vertical rail is scaled by the aspect
-        /// ratio so both rails are the same number of pixels. For example, 5 percent gives railX =
-        /// 1280 * 0.05 = 64 and railY = 720 * (0.05 / 1.777...) = 36, so the safe area is 1152 by
-        /// 648. The other members stay zero until this is called.
+        /// ratio and taken of the width, so each rail is the same share of its side. For example,
+        /// 5 percent gives railX = 1280 * 0.05 = 64 and railY = 1280 * (0.05 / 1.777...) = 36, so
+        /// the safe area is 1152 by 648. The other members stay zero until this is called.
         /// </summary>
         public static void calcSafeArea(float percent)
         {
@@ -43,7 +43,7 @@ namespace FishHunter
             float percentY = percent / AspectRatio;
 
             int railX = (int)(ScreenWidth * percentX);
-            int railY = (int)(ScreenHeight * percentY);
+            int railY = (int)(ScreenWidth * percentY);
 
             SafeAreaLeft = railX;
             SafeAreaRight = ScreenWidth - railX;

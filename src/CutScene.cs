@@ -108,10 +108,7 @@ namespace FishHunter
 
                 if (CurrentTime <= TotalTime)
                 {
-                    // Frame time is truncated to whole milliseconds. At 60 fps, 16.67 ms becomes
-                    // 16, so scene time runs about 4 percent slow.
-                    int ms = (int)(1000 * gt);
-                    TimeSpan TimeSincelastFrame = new TimeSpan(0, 0, 0, 0, ms);
+                    TimeSpan TimeSincelastFrame = TimeSpan.FromSeconds(gt);
 
                     // During an interactive pause the clock stays still, so the check below fires
                     // only events that are already due.

@@ -44,10 +44,10 @@ namespace FishHunter {
         public void Update(float gt)
         {
             Angle += gt * Speed;
-            // WaveOffset bounces between about 0 and 1 by reversing WaveSpeed once it leaves that
+            // WaveOffset bounces between about 0 and 1 by turning WaveSpeed back once it leaves that
             // range; it can overshoot by one frame's step.
-            if (WaveOffset > 1) WaveSpeed *= -1;
-            if (WaveOffset < 0) WaveSpeed *= -1;
+            if (WaveOffset > 1) WaveSpeed = -Math.Abs(WaveSpeed);
+            if (WaveOffset < 0) WaveSpeed = Math.Abs(WaveSpeed);
             WaveOffset += gt * WaveSpeed;
 
             // The horizontal wave only ever grows, at 0.5 per second.

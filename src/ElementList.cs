@@ -26,7 +26,7 @@ namespace FishHunter
         public int From { get { return BeginIndex; } }
         public int To { get { return EndIndex; } }
         public int Index { get { return ElementIndex; } }
-        public int RelativeIndex {get{return BeginIndex;}}
+        public int RelativeIndex {get{return ElementIndex - BeginIndex;}}
         public int TotalCount { get { return Count; } }
 
         public bool SetIndex(int i)

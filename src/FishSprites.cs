@@ -996,7 +996,7 @@ namespace FishHunter
             }
             else
             {
-                r.Width = (int)(r.Width * tailMove * turn);
+                r.Width = (int)(r.Width * tailMove);
             }
             fishRender.Parameters["UVShape"].SetValue(s.tails[tail].UV);
             fishRender.Parameters["UVColor"].SetValue(s.tails[color].UV);

@@ -138,7 +138,7 @@ namespace FishHunter
             glowPulser.start();
 
             // One offset per blur copy; the copies are drawn in this order with rising alpha.
-            blurOffsets = new Vector2[]{ new Vector2 (-150, 0), new Vector2(-120, 0), new Vector2(90, 0), new Vector2(-60, 0), new Vector2(-30, 0) };
+            blurOffsets = new Vector2[]{ new Vector2 (-150, 0), new Vector2(-120, 0), new Vector2(-90, 0), new Vector2(-60, 0), new Vector2(-30, 0) };
 
             isOut = false;
         }

@@ -592,7 +592,7 @@ namespace FishHunter
            Level--;
 
            NextExpLevel = Level + 1;
-           if (Exp > NextExpLevel)
+           if (Exp >= NextExpLevel)
                Exp = NextExpLevel - 1;
 
            Spawning = 0.7f;
@@ -990,11 +990,11 @@ namespace FishHunter
                    }
                    // The just-lost heart sits one slot past the remaining hearts and fades out as
                    // heartGlow falls.
-                   if(heartGlow > 0f && Lives > 0)
+                   if(heartGlow > 0f)
                    {
                        Color gCol = Color.White;
                        gCol.A = (byte)(255f * heartGlow);
-                       batch.Draw(heart.Diffuse, offset + new Vector2(Lives * 16, 0), heart.Rect, Color.White, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
+                       batch.Draw(heart.Diffuse, offset + new Vector2(Lives * 16, 0), heart.Rect, gCol, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
                        batch.Draw(heart.Glow, offset + new Vector2(Lives * 16, 0), heart.Rect, gCol, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
                    }
                    batch.End();

@@ -69,12 +69,13 @@ namespace FishHunter
         }
 
         /// <summary>
-        /// A null effect clears the global effect but leaves txtSize as it was; txtSize is only
-        /// replaced when the new effect has a TextureSize parameter.
+        /// The global effect and its TextureSize parameter stay set across batches until the next
+        /// call; a null effect, or one without the parameter, clears txtSize.
         /// </summary>
         public void SetGlobalSFX(Effect _sfx)
         {
             sfx = _sfx;
+            txtSize = null;
             if (sfx != null)
                 if (sfx.Parameters["TextureSize"] != null)
                     txtSize = sfx.Parameters["TextureSize"];
@@ -274,9 +275,6 @@ namespace FishHunter
             {
                 sfx.CurrentTechnique.Passes[0].End();
                 sfx.End();
-                // txtSize is cleared here, so after any End the global effect gets no texture size
-                // until SetGlobalSFX is called again.
-                txtSize = null;
             }
             if (!isFont)
             {

@@ -219,6 +219,8 @@ namespace FishHunter.Tests
                     }
                 }
 
+                // The table sits in the safe area, a 5 percent margin on each side.
+                Assert.Equal(new Rectangle(64, 36, 1152, 648), new Rectangle(Config.SafeAreaLeft, Config.SafeAreaTop, Config.SafeAreaWidth, Config.SafeAreaHeight));
                 Open(6, GAME_STATES.HISCORE);
                 game.Tap(Keys.Enter);
                 game.Step(2);

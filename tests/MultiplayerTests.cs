@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using FishHunter;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -184,6 +185,9 @@ namespace FishHunter.Tests
                 game.StepWith(1);
                 Assert.Equal(0, GameFixture.Get<int>(big, "sizeMarkers"));
                 Assert.Equal(1, GameFixture.Get<int>(small, "sizeMarkers"));
+                List<Player> byLevel = new List<Player> { null, small, big };
+                byLevel.Sort(new CmpPlayerSize());
+                Assert.Equal(new[] { small, big, null }, byLevel);
                 big.playerFish.type = bigType;
                 small.playerFish.type = smallType;
                 Leave(original);

@@ -115,6 +115,22 @@ namespace FishHunter.Tests
             loaded.Save(again);
             Assert.Equal(saved.ToArray(), again.ToArray());
             Assert.DoesNotContain("Low", System.Text.Encoding.UTF8.GetString(saved.ToArray()));
+
+            HiScore.Position low = new HiScore.Position { Score = 10 }, high = new HiScore.Position { Score = 20 };
+            List<HiScore.Position> slots = new List<HiScore.Position> { null, high, low };
+            slots.Sort(new CmpPosition());
+            Assert.Equal(new[] { high, low, null }, slots);
+        }
+
+        [Fact]
+        public void AListScrolledPastItsWindowTellsTheSelectionsRowInIt()
+        {
+            ElementList list = new ElementList(10, 4);
+            for (int i = 0; i < 5; i++)
+            {
+                list.Down();
+            }
+            Assert.Equal(new[] { 5, 2, 5, 3 }, new[] { list.Index, list.From, list.To, list.RelativeIndex });
         }
 
         private class Probe : GameState

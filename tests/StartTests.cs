@@ -60,6 +60,16 @@ namespace FishHunter.Tests
                 }
                 Assert.NotEqual(first, GameObjectPool.Audio.CurrentSong);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
+
+                // A stopped or unloaded song starts again under its own name.
+                string song = GameObjectPool.Audio.CurrentSong;
+                GameObjectPool.Audio.StopSong();
+                GameObjectPool.Audio.PlaySong(song, true);
+                Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                GameObjectPool.Audio.UnloadContentMusic();
+                GameObjectPool.Audio.LoadSong(song, true);
+                Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                Assert.Equal(song, GameObjectPool.Audio.CurrentSong);
             });
         }
     }
