@@ -75,12 +75,12 @@ namespace FishHunter
         }
 
         /// <summary>
-        /// gt is in seconds. It is cut to whole milliseconds, so 0.0166 s takes 16 ms. Update never
-        /// checks IsStarted, so the countdown runs before Start as well.
+        /// gt is in seconds. Update never checks IsStarted, so the countdown runs before Start as
+        /// well.
         /// </summary>
         public virtual void Update(float gt)
         {
-            Duration = Duration.Subtract(new TimeSpan(0, 0, 0, 0, (int)(gt * 1000f)));            
+            Duration = Duration.Subtract(TimeSpan.FromSeconds(gt));            
             
             // Duration keeps going below zero after this and finished stays true.
             if (Duration.TotalSeconds <= 0) finished = true;
