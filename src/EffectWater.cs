@@ -44,8 +44,8 @@ namespace FishHunter {
         public void Update(float gt)
         {
             Angle += gt * Speed;
-            // WaveOffset bounces between about 0 and 1 by turning WaveSpeed back once it leaves that
-            // range; it can overshoot by one frame's step.
+            // WaveOffset bounces between about 0 and 1 by turning WaveSpeed back once it leaves
+            // that range; it can overshoot by one frame's step.
             if (WaveOffset > 1) WaveSpeed = -Math.Abs(WaveSpeed);
             if (WaveOffset < 0) WaveSpeed = Math.Abs(WaveSpeed);
             WaveOffset += gt * WaveSpeed;
