@@ -54,7 +54,7 @@ namespace FishHunter
         public void Generate(Texture2D texture, float blurAmount)
         {
             bool horiz = true;
-            bool bench = true;
+            bool vertical = true;
 
             if (texture == null)
                 device.ResolveBackBuffer(screenTexture);
@@ -90,7 +90,7 @@ namespace FishHunter
                 device.ResolveBackBuffer(blurTexHoriz);
             }            
 
-            if (bench)
+            if (vertical)
             {                                
                 device.Clear(Color.Black);
                 blur.Parameters["Texture"].SetValue((Texture)blurTexHoriz);

@@ -58,7 +58,7 @@ namespace FishHunter
             }
             anyButtonPressed = true;
             //ProduceGamePadState:
-			Buttons action1 = getButtonsMapping(ref keyb, pIdx);
+			Buttons buttons = getButtonsMapping(ref keyb, pIdx);
 
             float leftTrigger = (keyb.IsKeyDown(Keys.T) && pIdx == PlayerIndex.One) ? 1.0f : 0.0f;
             // Y also maps to the Y button, so one key press gives both.
@@ -77,7 +77,7 @@ namespace FishHunter
             rightThumbStick.X += (keyb.IsKeyDown(Keys.L) && pIdx == PlayerIndex.One) ? 1.0f : 0.0f;
             rightThumbStick.Y += (keyb.IsKeyDown(Keys.K) && pIdx == PlayerIndex.One) ? -1.0f : 0.0f;
                 
-			return new GamePadState(leftThumbStick, rightThumbStick, leftTrigger, rightTrigger, action1);				
+			return new GamePadState(leftThumbStick, rightThumbStick, leftTrigger, rightTrigger, buttons);				
 		}
 	}
 }

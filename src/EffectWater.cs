@@ -24,9 +24,9 @@ namespace FishHunter {
 
         ResolveTexture2D distortionMap;
 
-        public EffectWater(float _strenght, float _speed, float _scale, float _waveSpeed)
+        public EffectWater(float _strength, float _speed, float _scale, float _waveSpeed)
         {
-            Strength = _strenght;
+            Strength = _strength;
             Speed = _speed;
             Scale = _scale;
 
@@ -155,9 +155,9 @@ namespace FishHunter {
             {
                 // since we can only sample between pixels, we'll ping-pong back and forth
                 // so we don't push the centre too far in either direction
-                float sign = i * 2 + 1.5f;
+                float delta = i * 2 + 1.5f;
 
-                Vector2 offset = new Vector2(dx, dy) * sign;
+                Vector2 offset = new Vector2(dx, dy) * delta;
             
                 // apply the offset in both directions to produce a mirrored filter.
                 offsets[i * 2 + 1] = offset;

@@ -46,7 +46,7 @@ namespace FishHunter
             public List<Body> tails;
             public List<SpeciesParams> param;
             public List<int> eaten;
-            public List<Rectangle> collUVREct;
+            public List<Rectangle> collUVRect;
             public bool Locked;
             public Species()
             {
@@ -55,7 +55,7 @@ namespace FishHunter
                 tails = new List<Body>();
                 param = new List<SpeciesParams>();
                 eaten = new List<int>();
-                collUVREct = new List<Rectangle>();
+                collUVRect = new List<Rectangle>();
             }
         };
         public struct Body
@@ -120,28 +120,28 @@ namespace FishHunter
 
             // Every species but NORMAL, and every NORMAL variant but the first, starts locked;
             // progress unlocks them through DNAGetEvent or Load.
-            bool l = true; //LOCK EVERYTHING
-            float _v = 2.5f; //MOVE SPEED FACTOR
+            bool locked = true; //LOCK EVERYTHING
+            float moveSpeedFactor = 2.5f; //MOVE SPEED FACTOR
 
             // Arguments in CreateSpecies order: sheet row Y, row height, variant count, head, body
             // and tail width, base DNA, accel, agility, fat factor, speed, speed range, locked,
             // size in pixels.
-            species.Add(SpeciesType.NORMAL, CreateSpecies(0, 110, 4, 50, 130, 70, 5, 125, 1.2f * _v, 1.0f, 80, 75, false, 55));
-            species.Add(SpeciesType.NORMAL2, CreateSpecies(115, 115, 2, 50, 130, 70, 10, 150, 1.7f * _v, 0.8f, 95, 70, l, 49));
-            species.Add(SpeciesType.PIRANHIA, CreateSpecies(340, 115, 1, 50, 90, 40, 30, 175, 2.1f * _v, 0.66f, 110, 70, l, 50));
-            species.Add(SpeciesType.ANGEL, CreateSpecies(455, 115, 1, 30, 40, 70, 30, 195, 2.0f * _v, 0.1f, 50, 50, l, 45));
-            species.Add(SpeciesType.SHARK, CreateSpecies(225, 115, 3, 80, 155, 65, 20, 200, 2.4f * _v, 0.7f, 120, 75, l, 44));
-            species.Add(SpeciesType.HERO, CreateSpecies(570, 115, 1, 80, 160, 60, 500, 300, 2.9f * _v, 0.6f, 130, 75, l, 51));
+            species.Add(SpeciesType.NORMAL, CreateSpecies(0, 110, 4, 50, 130, 70, 5, 125, 1.2f * moveSpeedFactor, 1.0f, 80, 75, false, 55));
+            species.Add(SpeciesType.NORMAL2, CreateSpecies(115, 115, 2, 50, 130, 70, 10, 150, 1.7f * moveSpeedFactor, 0.8f, 95, 70, locked, 49));
+            species.Add(SpeciesType.PIRANHIA, CreateSpecies(340, 115, 1, 50, 90, 40, 30, 175, 2.1f * moveSpeedFactor, 0.66f, 110, 70, locked, 50));
+            species.Add(SpeciesType.ANGEL, CreateSpecies(455, 115, 1, 30, 40, 70, 30, 195, 2.0f * moveSpeedFactor, 0.1f, 50, 50, locked, 45));
+            species.Add(SpeciesType.SHARK, CreateSpecies(225, 115, 3, 80, 155, 65, 20, 200, 2.4f * moveSpeedFactor, 0.7f, 120, 75, locked, 44));
+            species.Add(SpeciesType.HERO, CreateSpecies(570, 115, 1, 80, 160, 60, 500, 300, 2.9f * moveSpeedFactor, 0.6f, 130, 75, locked, 51));
 
-            species[SpeciesType.NORMAL].param[1].Locked = l;
-            species[SpeciesType.NORMAL].param[2].Locked = l;
-            species[SpeciesType.NORMAL].param[3].Locked = l;
+            species[SpeciesType.NORMAL].param[1].Locked = locked;
+            species[SpeciesType.NORMAL].param[2].Locked = locked;
+            species[SpeciesType.NORMAL].param[3].Locked = locked;
 
-            species[SpeciesType.NORMAL2].Locked = l;
-            species[SpeciesType.PIRANHIA].Locked = l;
-            species[SpeciesType.ANGEL].Locked = l;
-            species[SpeciesType.SHARK].Locked = l;
-            species[SpeciesType.HERO].Locked = l;
+            species[SpeciesType.NORMAL2].Locked = locked;
+            species[SpeciesType.PIRANHIA].Locked = locked;
+            species[SpeciesType.ANGEL].Locked = locked;
+            species[SpeciesType.SHARK].Locked = locked;
+            species[SpeciesType.HERO].Locked = locked;
 
             fishRender.Parameters["Texture1"].SetValue(shapeMap);
             fishRender.Parameters["Texture2"].SetValue(colorMap);
@@ -455,7 +455,7 @@ namespace FishHunter
                 rect.Height = rect.Height / 2;
                 rect.X = rect.X / 2;
                 rect.Y = rect.Y / 2;
-                r.collUVREct.Add(rect);
+                r.collUVRect.Add(rect);
 
             }
             return r;
@@ -536,10 +536,10 @@ namespace FishHunter
                 Rectangle rectColl1 = rect1;
                 Rectangle rectColl2 = rect1;
 
-                // The cell is chosen by Head, because collUVREct has one entry per variant and
+                // The cell is chosen by Head, because collUVRect has one entry per variant and
                 // covers the full head-body-tail width of that variant.
-                Rectangle rectUV1 = GetSpecies(fish.type).collUVREct[fish.Head];
-                Rectangle rectUV2 = GetSpecies(f.type).collUVREct[f.Head];
+                Rectangle rectUV1 = GetSpecies(fish.type).collUVRect[fish.Head];
+                Rectangle rectUV2 = GetSpecies(f.type).collUVRect[f.Head];
 
                 rectColl1.X = Math.Abs(rectColl1.X - fish.CollRect.X);
                 rectColl1.Y = Math.Abs(rectColl1.Y - fish.CollRect.Y);
@@ -554,7 +554,7 @@ namespace FishHunter
                 rectColl2.Height = (int)((float)rectColl2.Height / f.Scale);
                 // The offsets inside each fish are also unscaled and then halved to match the
                 // half-resolution collision map, the same halving that CreateSpecies applies to
-                // collUVREct.
+                // collUVRect.
                 rectColl1.X = (int)Math.Abs((float)rectColl1.X / fish.Scale / fish.Turn) / 2;
                 rectColl1.Y = (int)((float)rectColl1.Y / fish.Scale) / 2;
                 rectColl2.X = (int)Math.Abs((float)rectColl2.X / f.Scale / f.Turn) / 2;
@@ -711,7 +711,7 @@ namespace FishHunter
                 if (fishPool[i].PredatorDelay < 0)
                 {
 
-                    DrawFishshadow(batch, fishPool[i]);
+                    DrawFishShadow(batch, fishPool[i]);
                 }
             }
             for (int i = 0; i < fishPool.Count; i++)
@@ -757,7 +757,7 @@ namespace FishHunter
             batch.End();
         }
 
-        public void DrawFishshadow(ShaderSpriteBatch batch, Fish f)
+        public void DrawFishShadow(ShaderSpriteBatch batch, Fish f)
         {
             // Shadow grows darker and moves lower the deeper the fish is; example at Y=360: alpha
             // 75, shadow Y 627.8 minus 50 per layer.

@@ -19,12 +19,12 @@ namespace FishHunter
         private FunctionUpdate funcUpdate;
         private FunctionDraw funcDraw;
 
-        public FuncCall(string _name, TimeSpan _time, TimeSpan _duration, FunctionSimple _fs, FunctionUpdate _fu, FunctionDraw _fd)
+        public FuncCall(string _name, TimeSpan _time, TimeSpan _duration, FunctionSimple _funcSimple, FunctionUpdate _funcUpdate, FunctionDraw _funcDraw)
             :base (_name, _time, _duration)
         {
-            funcSimple = _fs;
-            funcUpdate = _fu;
-            funcDraw = _fd;
+            funcSimple = _funcSimple;
+            funcUpdate = _funcUpdate;
+            funcDraw = _funcDraw;
         }
 
         public override void Start()

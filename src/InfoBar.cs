@@ -17,7 +17,7 @@ namespace FishHunter
         /// </summary>
         static Sprite bar;
         SPosition sPos;
-        SPosition sTPos, _sTPos;
+        SPosition sTPos, sTPosOut;
         Vector2[] blurOffsets;
         SSpriteFade sFade;
         string text;
@@ -104,8 +104,8 @@ namespace FishHunter
             // carries it from centre to the right edge during the fade-out.
             sTPos = new SPosition(new Vector2(0,Origin.Y), new Vector2(Width/2,Origin.Y), timeIn);
             sTPos.Start();
-            _sTPos = new SPosition(new Vector2(Width / 2, Origin.Y), new Vector2(Width, Origin.Y), timeOut);
-            _sTPos.Start();
+            sTPosOut = new SPosition(new Vector2(Width / 2, Origin.Y), new Vector2(Width, Origin.Y), timeOut);
+            sTPosOut.Start();
             glowTime = 1.0F;
 
             sFade = new SSpriteFade(bar, Vector2.Zero, 0, 0.85F, timeIn);
@@ -199,7 +199,7 @@ namespace FishHunter
             sFade = new SSpriteFade(bar, Vector2.Zero, 0, 0.85F, timeOut);
             sFade.StartBack();
             sTPos = null;
-            sTPos = _sTPos;
+            sTPos = sTPosOut;
             sTPos.Start();
         }
 

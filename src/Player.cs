@@ -660,7 +660,7 @@ namespace FishHunter
             growthBar.MaxValue = NextExpLevel;
 
             // Top speed is the species maximum scaled by fitness. For example, 200 * 0.8 = 160.
-            float Speed_ = (fishParams.Speed + fishParams.SpeedRange) * playerFish.BodyLength;
+            float topSpeed = (fishParams.Speed + fishParams.SpeedRange) * playerFish.BodyLength;
 
             // Adds up to 35% extra scale while the meal pulse is red.
             playerFish.SetScale(Size + Size * 0.35f * growPulse.pulserColorV3.X / 255f);
@@ -672,7 +672,7 @@ namespace FishHunter
             if (checkTimer < 0f)
             {
                 checkTimer = 0.5f;
-                if (Math.Abs(Speed.X) > Speed_ / 2f)
+                if (Math.Abs(Speed.X) > topSpeed / 2f)
                 {
                     playerFish.BodyLength = MathHelper.Clamp(playerFish.BodyLength + 0.05f, 0.5f, 1.1f);
                 }
@@ -681,12 +681,12 @@ namespace FishHunter
             bool dofric = false;
 
             // Acceleration scales with BodyLength squared. For example, 0.7 gives 49% of Accel.
-            float b_ = playerFish.BodyLength * playerFish.BodyLength * Accel;
+            float thrust = playerFish.BodyLength * playerFish.BodyLength * Accel;
 
             if (useBoost)
             {
-                Speed_ *= 2f;
-                b_ *= 2f;
+                topSpeed *= 2f;
+                thrust *= 2f;
             }
 
             Vector2 mulVal = new Vector2(1f, 1f);
@@ -699,14 +699,14 @@ namespace FishHunter
                 mulVal.X = (float)Math.Abs(mulVal.X);
                 mulVal.Y = (float)Math.Abs(mulVal.Y);
 
-                b_ *= 2f;
+                thrust *= 2f;
                 float agill = 1f;
                 if (ctrl.IsButtonState(PlyIndx, Buttons.LeftThumbstickUp, ButtonStateExt.STATE_ON))
                 {
                     if (Speed.Y > 0)
                         agill = 1f;
                     // Vertical speed is limited to 80% of the horizontal limit.
-                    Speed.Y = MathHelper.Clamp(Speed.Y - (b_ + (b_ * Agility * agill)) * gt * mulVal.Y, -Speed_ * 0.8f * mulVal.Y, Speed_ * 0.8f * mulVal.Y);
+                    Speed.Y = MathHelper.Clamp(Speed.Y - (thrust + (thrust * Agility * agill)) * gt * mulVal.Y, -topSpeed * 0.8f * mulVal.Y, topSpeed * 0.8f * mulVal.Y);
                     dofric = true;
                 }
 
@@ -715,7 +715,7 @@ namespace FishHunter
                 {
                     if (Speed.Y < 0)
                         agill = 1f;
-                    Speed.Y = MathHelper.Clamp(Speed.Y + (b_ + (b_ * Agility * agill)) * gt * mulVal.Y, -Speed_ * 0.8f * mulVal.Y, Speed_ * 0.8f * mulVal.Y);
+                    Speed.Y = MathHelper.Clamp(Speed.Y + (thrust + (thrust * Agility * agill)) * gt * mulVal.Y, -topSpeed * 0.8f * mulVal.Y, topSpeed * 0.8f * mulVal.Y);
                     dofric = true;
                 }
 
@@ -724,7 +724,7 @@ namespace FishHunter
                 {
                     if (Speed.X > 0)
                         agill = 1f;
-                    Speed.X = MathHelper.Clamp(Speed.X - (b_ + (b_ * Agility * agill)) * gt * mulVal.X, -Speed_ * mulVal.X, Speed_ * mulVal.X);
+                    Speed.X = MathHelper.Clamp(Speed.X - (thrust + (thrust * Agility * agill)) * gt * mulVal.X, -topSpeed * mulVal.X, topSpeed * mulVal.X);
                     dofric = true;
                     // Pushing against the facing direction turns the fish. The sound plays only
                     // when a turn is not already in progress.
@@ -740,7 +740,7 @@ namespace FishHunter
                 {
                     if (Speed.X < 0)
                         agill *= 1f;
-                    Speed.X = MathHelper.Clamp(Speed.X + (b_ + (b_ * Agility * agill)) * gt * mulVal.X, -Speed_ * mulVal.X, Speed_ * mulVal.X);
+                    Speed.X = MathHelper.Clamp(Speed.X + (thrust + (thrust * Agility * agill)) * gt * mulVal.X, -topSpeed * mulVal.X, topSpeed * mulVal.X);
                     dofric = true;
                     if (playerFish.Dir == 1)
                     {
@@ -1045,8 +1045,8 @@ namespace FishHunter
             Vector3 ppos = Utils.calcParticlePos(Position);
             for (int i = (int)(30f * Size); i > 0; i--)
             {
-                float a_ = (float)(random.NextDouble() * MathHelper.PiOver2);
-                Vector3 acc = new Vector3((float)Math.Cos(a_), (float)Math.Sin(a_) * Config.AspectRatio, 0f);
+                float angle = (float)(random.NextDouble() * MathHelper.PiOver2);
+                Vector3 acc = new Vector3((float)Math.Cos(angle), (float)Math.Sin(angle) * Config.AspectRatio, 0f);
                 ps.AddParticle(ppos, acc);
             }
         }

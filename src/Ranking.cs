@@ -282,7 +282,7 @@ namespace FishHunter
                 for (int i = 0; i < list.Count; i++)
                     players[i] = list[i];
 
-                Player.PlayerStatistics[] rnd = new Player.PlayerStatistics[list.Count];
+                Player.PlayerStatistics[] roundResults = new Player.PlayerStatistics[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
                     Player.PlayerStatistics stats = new Player.PlayerStatistics();
@@ -292,9 +292,9 @@ namespace FishHunter
                     // the same index each round.
                     if (round > 1)
                         stats.Score -= Sum(round - 1, i);
-                    rnd[i] = stats;
+                    roundResults[i] = stats;
                 }
-                results.Add(rnd);
+                results.Add(roundResults);
 
 
                 // Padded to 4 so Draw can index list[0..3] even with fewer players.

@@ -75,17 +75,17 @@ namespace FishHunter
 
             // Keeps the background tank topped up: at most one fish is added per update until the
             // pool holds 25.
-            List<Fish> Fish = GameObjectPool.fishPool;
+            List<Fish> fishPool = GameObjectPool.fishPool;
 
-            if (Fish.Count < 25)
+            if (fishPool.Count < 25)
             {
                 FishSprites.SpeciesType speciesType = sprites.RandomSpecies();
-                int fish = sprites.RandomFish(speciesType);
+                int fishIndex = sprites.RandomFish(speciesType);
 
                 // Scale is 0.2 plus a step of 0.1 times random.Next(5); with Next(5) returning 0
                 // to 4 that gives 0.2 to 0.6.
-                Fish f = new Fish(speciesType, sprites.GetSpecies(speciesType), fish, (float)(0.2f + random.Next(5) * 0.1f), 1);
-                Fish.Add(f);
+                Fish f = new Fish(speciesType, sprites.GetSpecies(speciesType), fishIndex, (float)(0.2f + random.Next(5) * 0.1f), 1);
+                fishPool.Add(f);
             }
 
             PlayerIndex index;

@@ -88,74 +88,74 @@ namespace FishHunter {
     void InitCatalog() {
       select.Clear();
 
-      FishSprites.Species normalData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.NORMAL);
+      FishSprites.Species speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.NORMAL);
       float X = 125f;
       float Scale = 0.9f;
       float Y = 150f;
       float Offset = 50;
       // Starts each row half a scaled fish width right of X so that X is the left edge of the
       // first fish.
-      Vector2 pos = new Vector2(X + normalData.Width * Scale / 2, 125);
-      for (int i = 0; i < normalData.bodies.Count; i++) {
+      Vector2 pos = new Vector2(X + speciesData.Width * Scale / 2, 125);
+      for (int i = 0; i < speciesData.bodies.Count; i++) {
         // Body index i also selects the default colour, so Fish.colors must have at least as many
         // entries as each species has bodies.
-        Fish F = new Fish(FishSprites.SpeciesType.NORMAL, normalData, i, Scale, 1f, i, i, Fish.colors[i]);
+        Fish F = new Fish(FishSprites.SpeciesType.NORMAL, speciesData, i, Scale, 1f, i, i, Fish.colors[i]);
         F.Position = pos;
-        AddSelection(pos, 1f, normalData.param[i].Locked, F, i);
-        pos.X += normalData.Width * Scale + Offset;
+        AddSelection(pos, 1f, speciesData.param[i].Locked, F, i);
+        pos.X += speciesData.Width * Scale + Offset;
       }
 
-      normalData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.NORMAL2);
-      pos.X = X + normalData.Width * Scale / 2;
+      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.NORMAL2);
+      pos.X = X + speciesData.Width * Scale / 2;
       pos.Y += Y;
-      for (int i = 0; i < normalData.bodies.Count; i++) {
-        Fish F = new Fish(FishSprites.SpeciesType.NORMAL2, normalData, i, Scale, 1f, i, i, Fish.colors[i]);
+      for (int i = 0; i < speciesData.bodies.Count; i++) {
+        Fish F = new Fish(FishSprites.SpeciesType.NORMAL2, speciesData, i, Scale, 1f, i, i, Fish.colors[i]);
         F.Position = pos;
-        AddSelection(pos, 1f, normalData.param[i].Locked, F, i);
-        pos.X += normalData.Width * Scale + Offset;
+        AddSelection(pos, 1f, speciesData.param[i].Locked, F, i);
+        pos.X += speciesData.Width * Scale + Offset;
       }
 
-      normalData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.PIRANHIA);
-      for (int i = 0; i < normalData.bodies.Count; i++) {
-        Fish F = new Fish(FishSprites.SpeciesType.PIRANHIA, normalData, i, Scale, 1f, i, i, Fish.colors[i]);
+      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.PIRANHIA);
+      for (int i = 0; i < speciesData.bodies.Count; i++) {
+        Fish F = new Fish(FishSprites.SpeciesType.PIRANHIA, speciesData, i, Scale, 1f, i, i, Fish.colors[i]);
         F.Position = pos;
-        AddSelection(pos, 1f, normalData.param[i].Locked, F, i);
-        pos.X += normalData.Width * Scale + Offset;
+        AddSelection(pos, 1f, speciesData.param[i].Locked, F, i);
+        pos.X += speciesData.Width * Scale + Offset;
       }
 
       pos.X += 65;
-      normalData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.ANGEL);
-      for (int i = 0; i < normalData.bodies.Count; i++) {
-        Fish F = new Fish(FishSprites.SpeciesType.ANGEL, normalData, i, Scale, 1f, i, i, Fish.colors[i]);
+      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.ANGEL);
+      for (int i = 0; i < speciesData.bodies.Count; i++) {
+        Fish F = new Fish(FishSprites.SpeciesType.ANGEL, speciesData, i, Scale, 1f, i, i, Fish.colors[i]);
         F.Position = pos;
-        AddSelection(pos, 1f, normalData.param[i].Locked, F, i);
-        pos.X += normalData.Width * Scale + Offset;
+        AddSelection(pos, 1f, speciesData.param[i].Locked, F, i);
+        pos.X += speciesData.Width * Scale + Offset;
       }
 
 
       Scale = 0.8f;
-      normalData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.SHARK);
-      pos.X = X + 105 + normalData.Width * Scale / 2;
+      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.SHARK);
+      pos.X = X + 105 + speciesData.Width * Scale / 2;
       pos.Y += Y;
-      for (int i = 0; i < normalData.bodies.Count; i++) {
-        Fish F = new Fish(FishSprites.SpeciesType.SHARK, normalData, i, Scale, 1f, i, i, Color.White);
+      for (int i = 0; i < speciesData.bodies.Count; i++) {
+        Fish F = new Fish(FishSprites.SpeciesType.SHARK, speciesData, i, Scale, 1f, i, i, Color.White);
         if (i == 0) F.Position = pos + new Vector2(0, 0);
         if (i == 1) F.Position = pos + new Vector2(0, 0);
         if (i == 2) F.Position = pos;
-        AddSelection(pos, 1f, normalData.param[i].Locked, F, i);
-        pos.X += normalData.Width * Scale + Offset;
+        AddSelection(pos, 1f, speciesData.param[i].Locked, F, i);
+        pos.X += speciesData.Width * Scale + Offset;
       }
 
       Scale = 0.85f;
-      normalData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.HERO);
+      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.HERO);
       pos.X = Config.ScreenCenterX; ;
       pos.Y += Y;
-      for (int i = 0; i < normalData.bodies.Count; i++) {
-        Fish F = new Fish(FishSprites.SpeciesType.HERO, normalData, i, Scale, 1f, i, i, Color.White);
+      for (int i = 0; i < speciesData.bodies.Count; i++) {
+        Fish F = new Fish(FishSprites.SpeciesType.HERO, speciesData, i, Scale, 1f, i, i, Color.White);
         F.Position = pos + new Vector2(0, 0);
         // The colour index is passed as 0 for HERO regardless of i.
-        AddSelection(pos, 1f, normalData.param[i].Locked, F, 0);
-        pos.X += normalData.Width * Scale + Offset;
+        AddSelection(pos, 1f, speciesData.param[i].Locked, F, 0);
+        pos.X += speciesData.Width * Scale + Offset;
       }
 
       // Created only once, so the cursor keeps its position between visits; its sizes come from

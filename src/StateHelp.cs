@@ -238,7 +238,7 @@ namespace FishHunter
                     DrawInstructions(GameObjectPool.SpriteBatch);
                     break;
                 case 2:
-                    DraMultiInfo(GameObjectPool.SpriteBatch);
+                    DrawMultiInfo(GameObjectPool.SpriteBatch);
                     break;
             }
 
@@ -277,7 +277,7 @@ namespace FishHunter
             batch.End();
         }
 
-        void DraMultiInfo(ShaderSpriteBatch batch)
+        void DrawMultiInfo(ShaderSpriteBatch batch)
         {
             Color c = Color.SeaShell;
             float scale = 0.45f;

@@ -12,7 +12,7 @@ namespace FishHunter
     /// </summary>
     public class StateLogo : GameState
     {
-        const string ZenreRaString = "NORTHWIND \n    STUDIO";
+        const string LogoText = "NORTHWIND \n    STUDIO";
         /// <summary>
         /// currentTimeSec runs 1.8 times faster than real time; dividing by speedFactor compares
         /// real seconds against finishTime, so with 3 real seconds it reaches 5.4.
@@ -86,7 +86,7 @@ namespace FishHunter
             spriteBatch.BeginFont();
             spriteBatch.DrawString(font,
                                     textPos,
-                                    ZenreRaString,
+                                    LogoText,
                                     Color.Lerp(Color.SeaGreen,Color.SkyBlue, currentTimeSec / 6.0f),
                                     Color.Lerp(Color.SlateBlue,Color.Snow, currentTimeSec / 6.0f),
                                     1,
@@ -128,7 +128,7 @@ namespace FishHunter
             spriteBatch.BeginFont();
             spriteBatch.DrawString(font,
                                     textPos,
-                                    ZenreRaString, 
+                                    LogoText, 
                                     new Color(1 - currentTimeSec * 0.4f, 1 - currentTimeSec * 0.4f, 1 - currentTimeSec * 0.4f),
                                     new Color(0 + currentTimeSec * 0.4f, 0 + currentTimeSec * 0.4f, 0 + currentTimeSec * 0.4f),
                                     1, 

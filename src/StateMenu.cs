@@ -89,7 +89,7 @@ namespace FishHunter
                 position.Y += 50;
                 menu.AddItem(new SMenuItem("Co-op", position, selected, unselected, ShaderSpriteBatch.Align.Center, "", Vector2.Zero, Color.White, ShaderSpriteBatch.Align.Left, MenuCoopMode));
                 position.Y += 50;
-                menu.AddItem(new SMenuItem("Death Match", position, selected, unselected, ShaderSpriteBatch.Align.Center, "", Vector2.Zero, Color.White, ShaderSpriteBatch.Align.Left, MenuDeahMatch));
+                menu.AddItem(new SMenuItem("Death Match", position, selected, unselected, ShaderSpriteBatch.Align.Center, "", Vector2.Zero, Color.White, ShaderSpriteBatch.Align.Left, MenuDeathMatch));
                 position.Y += 50;
                 menu.AddItem(new SMenuItem("Aquarium", position, selected, unselected, ShaderSpriteBatch.Align.Center, "", Vector2.Zero, Color.White, ShaderSpriteBatch.Align.Left, MenuAquarium));
             }
@@ -222,7 +222,7 @@ namespace FishHunter
             GameObjectPool.StateManager.ChangeState(GAME_STATES.PLAY);
         }
 
-        private void MenuDeahMatch()
+        private void MenuDeathMatch()
         {
             GameObjectPool.StateManager.ChangeState(GAME_STATES.DEATH_MATCH);
         }

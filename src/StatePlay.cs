@@ -87,7 +87,7 @@ namespace FishHunter
 
             // The shadow is drawn before the pool and the player so that it sits beneath them.
             if (player.Active)
-                sprites.DrawFishshadow(GameObjectPool.SpriteBatch, player.playerFish);
+                sprites.DrawFishShadow(GameObjectPool.SpriteBatch, player.playerFish);
 
             sprites.DrawFishPool(GameObjectPool.SpriteBatch, ref GameObjectPool.fishPool);
 

@@ -507,7 +507,7 @@ namespace FishHunter
         /// </summary>
         public void AssignSizeMarkers( Player p, Player[] _plys )
         {
-            int nBiggerFish = 0;
+            int nSmallerFish = 0;
 
             for ( int i = 0; i < _plys.Length; i++ )
             {
@@ -518,16 +518,16 @@ namespace FishHunter
                 {
                     if ( _plys[i].GetLevel < p.GetLevel )
                     {
-                        nBiggerFish++;
+                        nSmallerFish++;
                     }
                     else if ( _plys[i].GetLevel == p.GetLevel && CanIEatYou(_plys[i].playerFish, p.playerFish ) )
                     {
-                        nBiggerFish++;
+                        nSmallerFish++;
                     }
                 }
             }
 
-            p.AssignSizeMarker(nBiggerFish);
+            p.AssignSizeMarker(nSmallerFish);
         }
 
         public float GetMaxPlayerSize( Player [] _plys )

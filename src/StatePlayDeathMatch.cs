@@ -135,7 +135,7 @@ namespace FishHunter
                 if (player[i] != null && player[i].Active)
                 {
                     // Shadows go first so that the fish pool and player fish cover them.
-                    sprites.DrawFishshadow(GameObjectPool.SpriteBatch, player[i].playerFish);
+                    sprites.DrawFishShadow(GameObjectPool.SpriteBatch, player[i].playerFish);
                 }
             }
 

@@ -88,28 +88,28 @@ namespace FishHunter
             bubbles.Update(gt);
             backColor.Update(gt);
 
-            List<Fish> Fish = GameObjectPool.fishPool;
+            List<Fish> fishPool = GameObjectPool.fishPool;
 
             // Same pool top-up as the info screen: one fish per update, capped at 25, sharing
             // GameObjectPool.fishPool.
-            if (Fish.Count < 25)
+            if (fishPool.Count < 25)
             {
                 FishSprites.SpeciesType speciesType = sprites.RandomSpecies();
-                int fish = sprites.RandomFish(speciesType);
+                int fishIndex = sprites.RandomFish(speciesType);
 
-                Fish f = new Fish(speciesType, sprites.GetSpecies(speciesType), fish, 0.2f + random.Next(5) * 0.1f, 1.0f);
-                Fish.Add(f);
+                Fish f = new Fish(speciesType, sprites.GetSpecies(speciesType), fishIndex, 0.2f + random.Next(5) * 0.1f, 1.0f);
+                fishPool.Add(f);
             }
 
             // Inactive fish are removed in place, and i is stepped back so the element that slides
             // into slot i is not skipped.
-            for (int i = 0; i < Fish.Count; i++)
+            for (int i = 0; i < fishPool.Count; i++)
             {
-                Fish[i].Update(gt);
+                fishPool[i].Update(gt);
 
-                if (!Fish[i].Active)
+                if (!fishPool[i].Active)
                 {
-                    Fish.RemoveAt(i);
+                    fishPool.RemoveAt(i);
                     i--;
                 }
             }

@@ -77,16 +77,16 @@ namespace FishHunter
         /// </summary>
         public static Vector2 calcParticleOffset(Vector2 mapOffset)
         {
-            Vector2 min = Vector2.Zero;
-            min.X = 1280;
-            min.X = mapOffset.X / min.X;
-            min.X = 130.0f * min.X;
+            Vector2 offset = Vector2.Zero;
+            offset.X = 1280;
+            offset.X = mapOffset.X / offset.X;
+            offset.X = 130.0f * offset.X;
 
-            min.Y = 720;
-            min.Y = mapOffset.Y / min.Y;
-            min.Y = 130.0f * min.Y*-1;
+            offset.Y = 720;
+            offset.Y = mapOffset.Y / offset.Y;
+            offset.Y = 130.0f * offset.Y*-1;
 
-            return min;
+            return offset;
         }
 
         public static List<T> GetEnumValues<T>()
