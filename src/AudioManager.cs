@@ -364,7 +364,7 @@ namespace FishHunter
             {
                 // Linear by elapsed fraction: from 1.0 to 0.0 over 2 s, after 0.5 s the volume is
                 // 0.75.
-                return MathHelper.Lerp(SourceVolume, TargetVolume, (float)_time.Ticks / (float)_duration.Ticks);
+                return MathHelper.Lerp(SourceVolume, TargetVolume, (float)_time.Ticks / _duration.Ticks);
             }
         }
 

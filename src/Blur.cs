@@ -35,11 +35,8 @@ namespace FishHunter
             destRect = new Rectangle(0, 0, (int)width, (int)height);
             srcRect = new Rectangle(0, 0, (int)width, (int)height);
 
-            int mip = 0;
-            mip = 0;
-
-            screenTexture = new ResolveTexture2D(device, 1280, 720, mip, Config.surfaceFormat);
-            blurTexHoriz = new ResolveTexture2D(device, 1280, 720, mip, Config.surfaceFormat);
+            screenTexture = new ResolveTexture2D(device, 1280, 720, 0, Config.surfaceFormat);
+            blurTexHoriz = new ResolveTexture2D(device, 1280, 720, 0, Config.surfaceFormat);
             blur = content.Load<Effect>("shaders/GaussianBlur");
             pixel = content.Load<Texture2D>("pixel");
             
@@ -72,7 +69,7 @@ namespace FishHunter
             if (horiz)
             {
                 device.Clear(Color.Black);
-                blur.Parameters["Texture"].SetValue((Texture)screenTexture);
+                blur.Parameters["Texture"].SetValue(screenTexture);
                 blur.CurrentTechnique = blur.Techniques["GaussianBlur"];
                 blur.Parameters["SampleOffsets"].SetValue(generateOffsets(factor.X, 0, 15));
                 blur.Parameters["SampleWeights"].SetValue(generateWeights(blurAmount, 15));
@@ -93,7 +90,7 @@ namespace FishHunter
             if (vertical)
             {                                
                 device.Clear(Color.Black);
-                blur.Parameters["Texture"].SetValue((Texture)blurTexHoriz);
+                blur.Parameters["Texture"].SetValue(blurTexHoriz);
                 blur.Parameters["SampleOffsets"].SetValue(generateOffsets(0, factor.Y, 15));
                 blur.Parameters["SampleWeights"].SetValue(generateWeights(blurAmount, 15));
                 // The parameters change between the horizontal and vertical passes without a new
@@ -132,7 +129,7 @@ namespace FishHunter
 
             for (int i = 0; i < sampleCount / 2; i++)
             {
-                float delta = (float)(i * 2 + 1.5f);
+                float delta = i * 2 + 1.5f;
                 Vector2 vOffset = new Vector2(dx, dy) * delta;
                 
                 offsets[i * 2 + 1] = vOffset;

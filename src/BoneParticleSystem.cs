@@ -37,11 +37,11 @@ namespace FishHunter
 
             settings.Gravity = new Vector3(0, -10, 0);
 
-            settings.MinColor = new Color((byte)255, (byte)255, (byte)255, (byte)255);
-            settings.MaxColor = new Color((byte)255, (byte)255, (byte)255, (byte)255);
+            settings.MinColor = new Color(255, 255, 255, 255);
+            settings.MaxColor = new Color(255, 255, 255, 255);
 
             // Only alpha changes across the particle's life, so bones stay white and fade out.
-            settings.EndColor = new Color((byte)255, (byte)255, (byte)255, (byte)0);
+            settings.EndColor = new Color(255, 255, 255, 0);
 
             settings.SaturateFactor = 0.9f;
 

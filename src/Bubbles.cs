@@ -78,8 +78,8 @@ namespace FishHunter
             for (int i = 0; i < 15; i++)
             {
                 position = (Vector2)paramList[Events.PARAM_TYPE.POSITION];
-                position.X += (float)(random.Next(40) - 20);
-                position.Y += (float)(random.Next(20)-10);
+                position.X += random.Next(40) - 20;
+                position.Y += random.Next(20)-10;
                 AddBubble(position, .1F, true);
             }
 
@@ -152,7 +152,7 @@ namespace FishHunter
         public void Draw(ShaderSpriteBatch batch)
         {
             Color c = Color.White;
-            c.A = (byte)((float)glow.pulserColor.R*1.0F);
+            c.A = glow.pulserColor.R;
 
 
             batch.Begin(SpriteBlendMode.Additive);

@@ -128,7 +128,7 @@ namespace FishHunter
             Color c = Color.White;
             // The pulser's red channel is used as alpha, so the second additive pass blinks over
             // the base one.
-            c.A = (byte)((float)glow.pulserColor.R * 1.0F);
+            c.A = glow.pulserColor.R;
 
 
             batch.Begin(SpriteBlendMode.Additive);

@@ -94,8 +94,8 @@ namespace FishHunter
             Layer = 0;
             LayerMod = (float)random.NextDouble();
             tailMove = new Pulser();
-            tailMove.addColor(new Color((byte)150, 0, 0));
-            tailMove.addColor(new Color((byte)255, 0, 0));
+            tailMove.addColor(new Color(150, 0, 0));
+            tailMove.addColor(new Color(255, 0, 0));
             // Speed is still zero here, so Math.Abs(Speed) is 0 and this divides by zero. Update
             // then resets the rate every frame from the real Speed.
             tailMove.setSpeed(75.0f / (Math.Abs(Speed)) * scale);
@@ -135,8 +135,7 @@ namespace FishHunter
                 turnDir = 1.0f;
             }
             BodyLength = bodyLength;
-            int rand = random.Next(colors.Length);
-            BodyColor = colors[rand];
+            BodyColor = colors[random.Next(colors.Length)];
 
             if(type != FishSprites.SpeciesType.SHARK)
             {
@@ -179,8 +178,8 @@ namespace FishHunter
             Speed = p.Speed + random.Next(p.SpeedRange);
             MaxSpeed = p.SpeedRange + p.Speed;
             tailMove = new Pulser();
-            tailMove.addColor(new Color((byte)150, 0, 0));
-            tailMove.addColor(new Color((byte)255, 0, 0));
+            tailMove.addColor(new Color(150, 0, 0));
+            tailMove.addColor(new Color(255, 0, 0));
             tailMove.setSpeed(75.0f/(Math.Abs(Speed))*scale);
             tailMove.start();
         }
@@ -355,7 +354,7 @@ namespace FishHunter
         /// </summary>
         public int Next(int i)
         {
-            return (int)((double)i * NextDouble());
+            return (int)(i * NextDouble());
         }
     }
 }

@@ -365,10 +365,7 @@ namespace FishHunter
         /// </summary>
         public int RandomFish(SpeciesType t)
         {
-            
-            int index = random.Next(species[t].bodies.Count);
-            
-            return index;
+            return random.Next(species[t].bodies.Count);
         }
         public void FishEaten(Fish f)
         {
@@ -387,19 +384,14 @@ namespace FishHunter
             float scale = 1.0f;
             if (_type == SpeciesType.NORMAL)
             {
-                scale = (float)(random.Next(10) * 0.1f + 0.5f);
+                scale = random.Next(10) * 0.1f + 0.5f;
             }
             else
             {
-                scale = (float)(random.Next(5) * 0.1f + 0.6f);
+                scale = random.Next(5) * 0.1f + 0.6f;
             }
 
-            int dna = RandomFish(_type);
-            
-
-            Fish r = new Fish(_type, GetSpecies(_type), dna, size, scale);
-
-            return r;
+            return new Fish(_type, GetSpecies(_type), RandomFish(_type), size, scale);
         }
         Effect stroke;
 
@@ -464,7 +456,7 @@ namespace FishHunter
         public Body MakeBody(int x, int y, int w, int h, Vector2 uvFactor)
         {
 
-            Body r= new Body()
+            return new Body()
             {
                 Rect = new Rectangle(
                         x,
@@ -475,8 +467,6 @@ namespace FishHunter
                 UV = new Vector2(x, y) * uvFactor
 
             };
-
-            return r;
         }
 
         /// <summary>
@@ -548,17 +538,17 @@ namespace FishHunter
                 // Overlap size is converted from screen pixels back to unscaled sprite pixels by
                 // dividing out Scale and Turn; Turn is taken as absolute so a turning fish never
                 // yields a negative width. A Turn of zero would divide by zero.
-                rectColl1.Width = (int)Math.Abs((float)rectColl1.Width / fish.Scale / fish.Turn);
-                rectColl1.Height = (int)((float)rectColl1.Height / fish.Scale);
-                rectColl2.Width = (int)Math.Abs((float)rectColl2.Width / f.Scale / f.Turn);
-                rectColl2.Height = (int)((float)rectColl2.Height / f.Scale);
+                rectColl1.Width = (int)Math.Abs(rectColl1.Width / fish.Scale / fish.Turn);
+                rectColl1.Height = (int)(rectColl1.Height / fish.Scale);
+                rectColl2.Width = (int)Math.Abs(rectColl2.Width / f.Scale / f.Turn);
+                rectColl2.Height = (int)(rectColl2.Height / f.Scale);
                 // The offsets inside each fish are also unscaled and then halved to match the
                 // half-resolution collision map, the same halving that CreateSpecies applies to
                 // collUVRect.
-                rectColl1.X = (int)Math.Abs((float)rectColl1.X / fish.Scale / fish.Turn) / 2;
-                rectColl1.Y = (int)((float)rectColl1.Y / fish.Scale) / 2;
-                rectColl2.X = (int)Math.Abs((float)rectColl2.X / f.Scale / f.Turn) / 2;
-                rectColl2.Y = (int)((float)rectColl2.Y / f.Scale) / 2;
+                rectColl1.X = (int)Math.Abs(rectColl1.X / fish.Scale / fish.Turn) / 2;
+                rectColl1.Y = (int)(rectColl1.Y / fish.Scale) / 2;
+                rectColl2.X = (int)Math.Abs(rectColl2.X / f.Scale / f.Turn) / 2;
+                rectColl2.Y = (int)(rectColl2.Y / f.Scale) / 2;
                 rectColl1.Width = (rectColl1.Width/2);
                 rectColl1.Height = (rectColl1.Height/2);
                 rectColl2.Width = (rectColl2.Width/2);
@@ -607,8 +597,8 @@ namespace FishHunter
         {
             // ratioX and ratioY map rect1 coordinates to rect2. If rect1 has zero width or height
             // the division gives infinity or NaN, but the loops then run zero times.
-            float ratioX = (float)rect2.Width / (float)rect1.Width;
-            float ratioY = (float)rect2.Height / (float)rect1.Height;
+            float ratioX = (float)rect2.Width / rect1.Width;
+            float ratioY = (float)rect2.Height / rect1.Height;
 
             for (int i1 = 0; i1 < rect1.Height; i1++)
             {
@@ -763,7 +753,7 @@ namespace FishHunter
             // 75, shadow Y 627.8 minus 50 per layer.
             shadow.SpriteColor.A = (byte)(150.0f * f.Position.Y / 720);
             shadowPos.X = f.Position.X;
-            shadowPos.Y = ((190.0f) * (f.Position.Y / 720) + 532.8f) * 1.0f;
+            shadowPos.Y = 190.0f * (f.Position.Y / 720) + 532.8f;
             shadowPos.Y -= f.Layer * 50;
             batch.Begin(SpriteBlendMode.Additive);
 
@@ -792,7 +782,7 @@ namespace FishHunter
                      f.BodyLength,
                      f.BodyColor,
                      f.GetTailMove(),
-                     (float)f.Dir,
+                     f.Dir,
                      flip,
                      f.Turn,
                      layerColor[f.Layer],
@@ -813,7 +803,7 @@ namespace FishHunter
                      f.BodyLength,
                      f.BodyColor,
                      f.GetTailMove(),
-                     (float)f.Dir,
+                     f.Dir,
                      flip,
                      f.Turn,
                      layerColor[f.Layer],
@@ -835,7 +825,7 @@ namespace FishHunter
                      f.BodyLength,
                      f.BodyColor,
                      f.GetTailMove(),
-                     (float)f.Dir,
+                     f.Dir,
                      flip,
                      f.Turn,
                      envColor,
@@ -882,8 +872,7 @@ namespace FishHunter
             turn = turn - (1.0f - tailMove) / 8.0f;
 
             //DRAW HEAD
-            Rectangle r = new Rectangle(0, 0, 1, 1);
-            r = Scale(pos, s.heads[head].Rect, scale, turn);
+            Rectangle r = Scale(pos, s.heads[head].Rect, scale, turn);
             fishRender.Parameters["UVShape"].SetValue(s.heads[head].UV);
             // color and spot index variants of the same species row, so they must be below the
             // variant count.

@@ -72,7 +72,7 @@ namespace FishHunter
             String glowName, GlowType _glowType, GlowOn _glowOn, float glowSpeed, float glowStrength,
             Color _foreColor, Color _backColor, Color _frameColor, float _maxValue)
         {
-            hpBar = new Sprite(content, barName, (String)null, Color.White);
+            hpBar = new Sprite(content, barName, null, Color.White);
             frameBar = null;
             if (frameName != null)
             {
@@ -104,21 +104,21 @@ namespace FishHunter
             {
                 // Goes dark, then bright, then dark, giving one flash per start.
                 glowPulser.addColor(new Color(0, 0, 0));
-                glowPulser.addColor(new Color((byte)a, 0, 0));
-                glowPulser.addColor(new Color((byte)0, 0, 0));
+                glowPulser.addColor(new Color(a, 0, 0));
+                glowPulser.addColor(new Color(0, 0, 0));
                 // None of the glow types loop on their own. Only ALWAYS turns looping on below.
                 glowPulser.loop = false;
             }
             else if (glowType == GlowType.FADEOFF)
             {
-                glowPulser.addColor(new Color((byte)a, 0, 0));
+                glowPulser.addColor(new Color(a, 0, 0));
                 glowPulser.addColor(new Color(0, 0, 0));
                 glowPulser.loop = false;
             }
             else if (glowType == GlowType.FADEIN)
             {
-                glowPulser.addColor(new Color((byte)0, 0, 0));
-                glowPulser.addColor(new Color((byte)a, 0, 0));
+                glowPulser.addColor(new Color(0, 0, 0));
+                glowPulser.addColor(new Color(a, 0, 0));
                 glowPulser.loop = false;
             }
             if (glowType != GlowType.NO_GLOW)

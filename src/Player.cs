@@ -137,19 +137,19 @@ namespace FishHunter
             // One-shot black-red-black pulse started on every meal; its red channel briefly swells
             // the fish scale in Update.
             growPulse = new Pulser();
-            growPulse.addColor(new Color((byte)0, (byte)0, (byte)0));
-            growPulse.addColor(new Color((byte)255, (byte)0, (byte)0));
-            growPulse.addColor(new Color((byte)0, (byte)0, (byte)0));
+            growPulse.addColor(new Color(0, 0, 0));
+            growPulse.addColor(new Color(255, 0, 0));
+            growPulse.addColor(new Color(0, 0, 0));
             growPulse.setSpeed(0.75f);
             growPulse.loop = false;
 
             Events.Add(new Event(Event.EventType.PLAYER_GROW, new Event.EventCallParam(GrowEvent)));
 
-            boost = new HPBar(Config.content, "bar", "bar_frame", "bar_glow", HPBar.GlowType.PULSE, HPBar.GlowOn.MAX, 1f, 1f, Color.Cyan, new Color((byte)0, (byte)0, (byte)0, (byte)0), Color.DarkGreen, 5f);
+            boost = new HPBar(Config.content, "bar", "bar_frame", "bar_glow", HPBar.GlowType.PULSE, HPBar.GlowOn.MAX, 1f, 1f, Color.Cyan, new Color(0, 0, 0, 0), Color.DarkGreen, 5f);
             // Both bars are shrunk to 35% of the texture width so they fit beside the score.
             boost.Width *= 0.35f;
 
-            growthBar = new HPBar(Config.content, "bar", "bar_frame", "bar_glow", HPBar.GlowType.PULSE, HPBar.GlowOn.INCREASE, 1f, 1f, Color.LimeGreen, new Color((byte)0, (byte)0, (byte)0, (byte)0), Color.DarkGreen, 1f);
+            growthBar = new HPBar(Config.content, "bar", "bar_frame", "bar_glow", HPBar.GlowType.PULSE, HPBar.GlowOn.INCREASE, 1f, 1f, Color.LimeGreen, new Color(0, 0, 0, 0), Color.DarkGreen, 1f);
             growthBar.Width *= 0.35f;
 
             heart = new Sprite(Config.content, "heart", "heart_glow", Color.White);
@@ -162,8 +162,8 @@ namespace FishHunter
             // Looping pulse whose red channel, 170 to 255, becomes the alpha of the glow around
             // the fish.
             glowPulser = new Pulser();
-            glowPulser.addColor(new Color((byte)170, (byte)0, (byte)0));
-            glowPulser.addColor(new Color((byte)255, (byte)0, (byte)0));
+            glowPulser.addColor(new Color(170, 0, 0));
+            glowPulser.addColor(new Color(255, 0, 0));
             glowPulser.setSpeed(1.5f);
             glowPulser.start();
        }
@@ -696,8 +696,8 @@ namespace FishHunter
                 // The absolute stick deflection scales both the thrust and the speed limit on each
                 // axis, so a half-tilted stick caps speed at half.
                 mulVal = ctrl.getCurrentGamePadState(PlyIndx).ThumbSticks.Left;
-                mulVal.X = (float)Math.Abs(mulVal.X);
-                mulVal.Y = (float)Math.Abs(mulVal.Y);
+                mulVal.X = Math.Abs(mulVal.X);
+                mulVal.Y = Math.Abs(mulVal.Y);
 
                 thrust *= 2f;
                 float agill = 1f;
@@ -822,7 +822,7 @@ namespace FishHunter
 
             // The head is half the collision width ahead of the centre on the side the fish faces.
             headPosition = Position;
-            headPosition.X -= (int)(playerFish.CollRect.Width / 2) * Dir;
+            headPosition.X -= playerFish.CollRect.Width / 2 * Dir;
 
             playerFish.Speed = Speed.X;
             playerFish.Position = Position;
@@ -914,13 +914,13 @@ namespace FishHunter
                     if (Position.X + (playerFish.CollRect.Width / 2) > 1280f)
                     {
                         playerFish.Position.X = -((playerFish.CollRect.Width / 2) - (Position.X + (playerFish.CollRect.Width / 2) - 1280f));
-                        sprites.DrawFishGlowed(batch, playerFish, (isDeath), HasGlow, playerGlow);
+                        sprites.DrawFishGlowed(batch, playerFish, isDeath, HasGlow, playerGlow);
                         playerFish.Position = lastPos;
                     }
                     else if (Position.X - (playerFish.CollRect.Width / 2) < 0f)
                     {
                         playerFish.Position.X = 1280f + (playerFish.CollRect.Width / 2 - Math.Abs(Position.X - (playerFish.CollRect.Width / 2)));
-                        sprites.DrawFishGlowed(batch, playerFish, (isDeath), HasGlow, playerGlow);
+                        sprites.DrawFishGlowed(batch, playerFish, isDeath, HasGlow, playerGlow);
                         playerFish.Position = lastPos;
                     }
                 }
@@ -1024,11 +1024,11 @@ namespace FishHunter
                // showing.
                if(Multiplayer && ShowSize && Spawning < 0f && ShowPlayerMarker < 0f)
                {
-                   float markX = (((float)sizeMarkers) * 32f * 0.35f)/2f;
+                   float markX = (sizeMarkers * 32f * 0.35f)/2f;
                    batch.Begin(SpriteBlendMode.AlphaBlend);
                    for (int i = 0; i < sizeMarkers; i++)
                    {
-                       batch.Draw(sizeDot.Diffuse, Position - new Vector2(((float)sizeMarkers) + ((float)i * 32f) * 0.35f - markX, playerFish.GetHeight*playerFish.Scale/2f), sizeDot.Rect, sizeDot.SpriteColor, 0f, sizeDot.Origin, 0.35f, SpriteEffects.None, 0);
+                       batch.Draw(sizeDot.Diffuse, Position - new Vector2(sizeMarkers + (i * 32f) * 0.35f - markX, playerFish.GetHeight*playerFish.Scale/2f), sizeDot.Rect, sizeDot.SpriteColor, 0f, sizeDot.Origin, 0.35f, SpriteEffects.None, 0);
                    }
                    batch.End();
                }

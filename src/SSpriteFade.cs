@@ -78,7 +78,7 @@ namespace FishHunter
         /// The byte conversion assumes fadeVal stays in 0..1. Values outside that range wrap
         /// instead of clamping.
         /// </summary>
-        public byte FadeByte { get { return (byte)((float)255 * fadeVal); } }
+        public byte FadeByte { get { return (byte)(255 * fadeVal); } }
 
         public void Update(float gt)
         {

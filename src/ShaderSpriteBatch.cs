@@ -169,7 +169,7 @@ namespace FishHunter
             // texture about to be drawn.
             if (txtSize != null)
             {
-                txtSize.SetValue(new Vector2((float)texture.Width, (float)texture.Height));
+                txtSize.SetValue(new Vector2(texture.Width, texture.Height));
             }
             batch.Draw(texture, pos, color);
         }
@@ -178,7 +178,7 @@ namespace FishHunter
         {
             if (txtSize != null)
             {
-                txtSize.SetValue(new Vector2((float)texture.Width, (float)texture.Height));
+                txtSize.SetValue(new Vector2(texture.Width, texture.Height));
             }
             batch.Draw(texture, dstRect, new Rectangle(0, 0, texture.Width, texture.Height), color);
         }
@@ -187,18 +187,18 @@ namespace FishHunter
         {
             if (txtSize != null)
             {
-                txtSize.SetValue(new Vector2((float)texture.Width, (float)texture.Height));
+                txtSize.SetValue(new Vector2(texture.Width, texture.Height));
             }
-            batch.Draw(texture, dstRect, srcRect, color, rotation, origin, effect, (float)layerDepth);
+            batch.Draw(texture, dstRect, srcRect, color, rotation, origin, effect, layerDepth);
         }
 
         public void Draw(Texture2D texture, Vector2 position, Rectangle srcRect, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effect = SpriteEffects.None, int layerDepth = 0)
         {
             if (txtSize != null)
             {
-                txtSize.SetValue(new Vector2((float)texture.Width, (float)texture.Height));
+                txtSize.SetValue(new Vector2(texture.Width, texture.Height));
             }
-            batch.Draw(texture, position, srcRect, color, rotation, origin, scale, effect, (float)layerDepth);
+            batch.Draw(texture, position, srcRect, color, rotation, origin, scale, effect, layerDepth);
         }
 
         public void DrawString(SpriteFont font, Vector2 pos, string s, Color c, float scale)
@@ -221,10 +221,10 @@ namespace FishHunter
             // Non-breaking spaces are drawn as commas.
             s = s.Replace('\u00A0', ',');
             Vector2 size = font.MeasureString(s);
-            Vector2 origin = new Vector2(size.X / (float)2, size.Y / (float)2);
+            Vector2 origin = new Vector2(size.X / 2, size.Y / 2);
             if ((align & Align.CENTER) == Align.CENTER) 
             {
-                origin = new Vector2(size.X / (float)2, size.Y / (float)2);
+                origin = new Vector2(size.X / 2, size.Y / 2);
             }
             if ((align & Align.LEFT) == Align.LEFT)
             {
@@ -255,7 +255,7 @@ namespace FishHunter
         public void DrawString(SpriteFont font, string s, Vector2 pos, Color c, float rotation, Vector2 origin, float scale, SpriteEffects effects, int layerDepth)
         {
             s = s.Replace('\u00A0', ',');
-            batch.DrawString(font, s, pos, c, rotation, origin, scale, effects, (float)layerDepth);
+            batch.DrawString(font, s, pos, c, rotation, origin, scale, effects, layerDepth);
         }
 
         public void End()

@@ -97,7 +97,7 @@ namespace FishHunter
            
 
             effect.Draw(GameObjectPool.SpriteBatch, Map.GetMask,
-                (Texture2D)backbuffer, Vector2.Zero, Color.SeaShell, 1.0f, 3.0f);
+                backbuffer, Vector2.Zero, Color.SeaShell, 1.0f, 3.0f);
 
 
             blood.Draw();

@@ -88,7 +88,7 @@ namespace FishHunter {
     void InitCatalog() {
       select.Clear();
 
-      FishSprites.Species speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.NORMAL);
+      FishSprites.Species speciesData = sprites.GetSpecies(FishSprites.SpeciesType.NORMAL);
       float X = 125f;
       float Scale = 0.9f;
       float Y = 150f;
@@ -105,7 +105,7 @@ namespace FishHunter {
         pos.X += speciesData.Width * Scale + Offset;
       }
 
-      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.NORMAL2);
+      speciesData = sprites.GetSpecies(FishSprites.SpeciesType.NORMAL2);
       pos.X = X + speciesData.Width * Scale / 2;
       pos.Y += Y;
       for (int i = 0; i < speciesData.bodies.Count; i++) {
@@ -115,7 +115,7 @@ namespace FishHunter {
         pos.X += speciesData.Width * Scale + Offset;
       }
 
-      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.PIRANHIA);
+      speciesData = sprites.GetSpecies(FishSprites.SpeciesType.PIRANHIA);
       for (int i = 0; i < speciesData.bodies.Count; i++) {
         Fish F = new Fish(FishSprites.SpeciesType.PIRANHIA, speciesData, i, Scale, 1f, i, i, Fish.colors[i]);
         F.Position = pos;
@@ -124,7 +124,7 @@ namespace FishHunter {
       }
 
       pos.X += 65;
-      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.ANGEL);
+      speciesData = sprites.GetSpecies(FishSprites.SpeciesType.ANGEL);
       for (int i = 0; i < speciesData.bodies.Count; i++) {
         Fish F = new Fish(FishSprites.SpeciesType.ANGEL, speciesData, i, Scale, 1f, i, i, Fish.colors[i]);
         F.Position = pos;
@@ -134,7 +134,7 @@ namespace FishHunter {
 
 
       Scale = 0.8f;
-      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.SHARK);
+      speciesData = sprites.GetSpecies(FishSprites.SpeciesType.SHARK);
       pos.X = X + 105 + speciesData.Width * Scale / 2;
       pos.Y += Y;
       for (int i = 0; i < speciesData.bodies.Count; i++) {
@@ -147,7 +147,7 @@ namespace FishHunter {
       }
 
       Scale = 0.85f;
-      speciesData = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.HERO);
+      speciesData = sprites.GetSpecies(FishSprites.SpeciesType.HERO);
       pos.X = Config.ScreenCenterX; ;
       pos.Y += Y;
       for (int i = 0; i < speciesData.bodies.Count; i++) {
@@ -265,7 +265,7 @@ namespace FishHunter {
       // cleared and the capture is drawn through the map mask.
       Config.device.Clear(Color.TransparentBlack);
 
-      (FishHunter.StatePlayCommon.sprites as FishSprites).DrawFishPool(GameObjectPool.SpriteBatch, ref GameObjectPool.fishPool);
+      sprites.DrawFishPool(GameObjectPool.SpriteBatch, ref GameObjectPool.fishPool);
       bubbles.Draw(GameObjectPool.SpriteBatch);
       dna.Draw(GameObjectPool.SpriteBatch);
 
@@ -312,9 +312,9 @@ namespace FishHunter {
 
 
         if (!select[i].Locked) {
-          (FishHunter.StatePlayCommon.sprites as FishSprites).DrawFish(batch, select[i].Fish, false);
+          sprites.DrawFish(batch, select[i].Fish, false);
         } else {
-          (FishHunter.StatePlayCommon.sprites as FishSprites).DrawFishShape(batch, select[i].Fish, select[i].Fish.Position, select[i].Fish.Scale);
+          sprites.DrawFishShape(batch, select[i].Fish, select[i].Fish.Position, select[i].Fish.Scale);
           batch.Begin(SpriteBlendMode.AlphaBlend);
           batch.Draw(dnaStrand.Diffuse, select[i].Position + new Vector2(15, 40), dnaStrand.Rect, Color.White, 0f, dnaStrand.Origin, 0.35f);
           batch.End();
@@ -327,7 +327,7 @@ namespace FishHunter {
           batch.DrawString(Fonts.MenuFont, select[i].Position - new Vector2(0f, 60f), names[i], Color.WhiteSmoke, 0.4f, ShaderSpriteBatch.Align.Right);
         } else {
           batch.DrawString(Fonts.MenuFont, select[i].Position, "?", Color.WhiteSmoke, 1.5f, ShaderSpriteBatch.Align.VCenter);
-          FishSprites.SpeciesParams param = (FishHunter.StatePlayCommon.sprites as FishSprites).GetFishParams(select[i].Fish);
+          FishSprites.SpeciesParams param = sprites.GetFishParams(select[i].Fish);
           // Locked slots show collection progress as collected/required DNA next to the DNA icon.
           batch.DrawString(Fonts.MenuFont, select[i].Position + new Vector2(35f, 40f), param.DnaCollected + "/" + param.DnaAmount, Color.Red, 0.5f);
         }
@@ -349,8 +349,8 @@ namespace FishHunter {
       Vector2 pos = new Vector2(Config.SafeAreaLeft + 150, Config.SafeAreaBottom - 170);
       float ydelta = 24;
 
-      FishSprites.SpeciesParams fishParam = (FishHunter.StatePlayCommon.sprites as FishSprites).GetFishParams(f);
-      FishSprites.SpeciesParams heroParam = (FishHunter.StatePlayCommon.sprites as FishSprites).GetSpecies(FishSprites.SpeciesType.HERO).param[0];
+      FishSprites.SpeciesParams fishParam = sprites.GetFishParams(f);
+      FishSprites.SpeciesParams heroParam = sprites.GetSpecies(FishSprites.SpeciesType.HERO).param[0];
 
       batch.BeginFont(true);
       batch.DrawString(Fonts.MenuFont, pos, "Speed", Color.WhiteSmoke, 0.45f, ShaderSpriteBatch.Align.Left);

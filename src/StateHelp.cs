@@ -251,15 +251,15 @@ namespace FishHunter
             float scale = 0.45f;
 
             batch.BeginFont(true);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.ScreenCenterX, (float)Config.SafeAreaTop + 32), "INSTRUCTIONS", c, 1f, ShaderSpriteBatch.Align.Center);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.SafeAreaLeft + 64, (float)Config.SafeAreaTop + 80), "Hey Player ! You're here to learn how to play, aren't ya ? In this game, there is one rule - eat\nsmaller fish or be eaten by a bigger one. Remember - size matters. But don't be fooled by fish length.\nOnly body height is important, fish body lenght merely gives mobility. So, be careful before you decide\nto eat other fish. Or you will be eaten.", c, scale);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.ScreenCenterX, Config.SafeAreaTop + 32), "INSTRUCTIONS", c, 1f, ShaderSpriteBatch.Align.Center);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.SafeAreaLeft + 64, Config.SafeAreaTop + 80), "Hey Player ! You're here to learn how to play, aren't ya ? In this game, there is one rule - eat\nsmaller fish or be eaten by a bigger one. Remember - size matters. But don't be fooled by fish length.\nOnly body height is important, fish body lenght merely gives mobility. So, be careful before you decide\nto eat other fish. Or you will be eaten.", c, scale);
             batch.End();
 
             batch.Begin(SpriteBlendMode.AlphaBlend);
             // Horizontally placed relative to the texture's own width, but vertically fixed at
             // y=170 for a 1280x720 layout. The label positions below are also absolute and assume
             // this placement.
-            batch.Draw(info, new Vector2((float)Config.ScreenCenterX + info.Width / 4, 170), Color.White);
+            batch.Draw(info, new Vector2(Config.ScreenCenterX + info.Width / 4, 170), Color.White);
             batch.End();
 
             batch.BeginFont(true);
@@ -271,9 +271,9 @@ namespace FishHunter
             batch.End();
 
             batch.BeginFont(true);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.SafeAreaLeft + 64, 200), "When you eat, you grow, but also become fat - it means\nyou have short body and your mobility is bad as\nhell. You're an easy prey then. When you swim, you \nget fit and also better performance. Catch air bubbles to load boost and collect DNA to\nunlock new species. Try to find how to make score combo... Oh, and Skalmar fish... it's a bonus\none. It breaks the rules above. What it means ? Try to find yourself.", c, scale);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.ScreenCenterX, 365), "GAME MODES", c, scale + 0.3f, ShaderSpriteBatch.Align.Center);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.SafeAreaLeft + 64, 400), "SINGLE - you can play any unlocked fish. Collect DNA and points. Sounds easy ? It is...\n\nEVOLVE - Here it all begins - you start with simple fish and evolve to bigger one. You grow and \nevolve to conquer the ocean depths. Be the hero, your score goes to hiscore list.\nAre you good enough ?\n\nCO-OP - When you are bored or frustrated, you can play with your friend in evolve mode. Here you\ncan show your friend how noob he or she is. Get better score and prove who is the better one.\n\nDEATH MATCH - All ends here. Don't take prisoners, be agressive and don't feel guilty. Eat your\nfriends' fish and be an ultimate predator in the water. Remember - the smarter one wins.", c, scale);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.SafeAreaLeft + 64, 200), "When you eat, you grow, but also become fat - it means\nyou have short body and your mobility is bad as\nhell. You're an easy prey then. When you swim, you \nget fit and also better performance. Catch air bubbles to load boost and collect DNA to\nunlock new species. Try to find how to make score combo... Oh, and Skalmar fish... it's a bonus\none. It breaks the rules above. What it means ? Try to find yourself.", c, scale);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.ScreenCenterX, 365), "GAME MODES", c, scale + 0.3f, ShaderSpriteBatch.Align.Center);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.SafeAreaLeft + 64, 400), "SINGLE - you can play any unlocked fish. Collect DNA and points. Sounds easy ? It is...\n\nEVOLVE - Here it all begins - you start with simple fish and evolve to bigger one. You grow and \nevolve to conquer the ocean depths. Be the hero, your score goes to hiscore list.\nAre you good enough ?\n\nCO-OP - When you are bored or frustrated, you can play with your friend in evolve mode. Here you\ncan show your friend how noob he or she is. Get better score and prove who is the better one.\n\nDEATH MATCH - All ends here. Don't take prisoners, be agressive and don't feel guilty. Eat your\nfriends' fish and be an ultimate predator in the water. Remember - the smarter one wins.", c, scale);
             batch.End();
         }
 
@@ -283,14 +283,14 @@ namespace FishHunter
             float scale = 0.45f;
 
             batch.BeginFont(true);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.ScreenCenterX, (float)Config.SafeAreaTop + 32), "GAME PLAY RULES", c, 1f, ShaderSpriteBatch.Align.Center);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.SafeAreaLeft + 32, (float)Config.SafeAreaTop + 80), "DEATH MATCH\n\n10 rounds. Up to four players. Eat other players' fish. You get points:\n +1 - for eating non player fish\n +5 - when other player dies (non-player death)\n+20 - for eating other player's fish.\n\nIf your fish has a yellow dot on its body, it means \nthere is one player fish smaller than you, ready to be eaten.\nWhen you have two dots, two smaller fish are in the ocean. Use this marker to estimate your timing.\nThe Round lasts until only one player remains alive. Every player has three lives in each round\nand loses them when his or her level goes below 1. Level decreases when player hits larger non-player fish.", c, scale);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.ScreenCenterX, Config.SafeAreaTop + 32), "GAME PLAY RULES", c, 1f, ShaderSpriteBatch.Align.Center);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.SafeAreaLeft + 32, Config.SafeAreaTop + 80), "DEATH MATCH\n\n10 rounds. Up to four players. Eat other players' fish. You get points:\n +1 - for eating non player fish\n +5 - when other player dies (non-player death)\n+20 - for eating other player's fish.\n\nIf your fish has a yellow dot on its body, it means \nthere is one player fish smaller than you, ready to be eaten.\nWhen you have two dots, two smaller fish are in the ocean. Use this marker to estimate your timing.\nThe Round lasts until only one player remains alive. Every player has three lives in each round\nand loses them when his or her level goes below 1. Level decreases when player hits larger non-player fish.", c, scale);
             batch.End();
 
             batch.Begin(SpriteBlendMode.AlphaBlend);
             // The x position uses info.Width, not multiInfo.Width, so resizing fishSizeInfo moves
             // this image too.
-            batch.Draw(multiInfo, new Vector2((float)Config.ScreenCenterX - info.Width / 3 + 48, 150), Color.White);
+            batch.Draw(multiInfo, new Vector2(Config.ScreenCenterX - info.Width / 3 + 48, 150), Color.White);
             batch.End();
 
             batch.BeginFont(true);
@@ -305,20 +305,20 @@ namespace FishHunter
             batch.End();
 
             batch.BeginFont(true);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.SafeAreaLeft + 32, (float)Config.SafeAreaTop + 350), "CO-OP\n\n10 rounds. Up to four players. Main aim is to get points and DNA. You get points for eating\nnon-player fish. Players cannot eat each other. Every player has one life per round which ends\nwhen one player remains alive. Player loses life when he or she is eaten by large non-player fish.", c, scale);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.SafeAreaLeft + 32, Config.SafeAreaTop + 350), "CO-OP\n\n10 rounds. Up to four players. Main aim is to get points and DNA. You get points for eating\nnon-player fish. Players cannot eat each other. Every player has one life per round which ends\nwhen one player remains alive. Player loses life when he or she is eaten by large non-player fish.", c, scale);
             batch.End();
 
             batch.Begin(SpriteBlendMode.AlphaBlend);
             // Also placed by info.Width.
-            batch.Draw(guiInfo, new Vector2((float)Config.ScreenCenterX + info.Width - 32, 50), Color.White);
+            batch.Draw(guiInfo, new Vector2(Config.ScreenCenterX + info.Width - 32, 50), Color.White);
             batch.End();
 
             batch.BeginFont(true);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.SafeAreaLeft + 32, (float)Config.SafeAreaTop + 480), "EVOLVE\n\nOne life. One chance. You start with basic fish and\nevolve every level to higher species. You can evolve\nonly to unlocked fish. Score is saved on HiScore table.\nGet DNA to unlock other species.", c, scale);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.SafeAreaLeft + 32, Config.SafeAreaTop + 480), "EVOLVE\n\nOne life. One chance. You start with basic fish and\nevolve every level to higher species. You can evolve\nonly to unlocked fish. Score is saved on HiScore table.\nGet DNA to unlock other species.", c, scale);
             batch.End();
 
             batch.BeginFont(true);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.ScreenCenterX + 64, (float)Config.SafeAreaTop + 480), "SINGLE\n\nOne life. You can choose your fish. Get DNA to \nunlock other species. Score is not saved\non HiScore table.", c, scale);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.ScreenCenterX + 64, Config.SafeAreaTop + 480), "SINGLE\n\nOne life. You can choose your fish. Get DNA to \nunlock other species. Score is not saved\non HiScore table.", c, scale);
             batch.End();
         }
 
@@ -331,7 +331,7 @@ namespace FishHunter
             // absolute label positions are lined up with this help texture at 1280x720.
             batch.DrawScreen(screen);
             batch.BeginFont(true);
-            batch.DrawString(Fonts.MenuFont, new Vector2((float)Config.ScreenCenterX, (float)Config.SafeAreaTop + 64), "CONTROLS", c, 1f, ShaderSpriteBatch.Align.Center);
+            batch.DrawString(Fonts.MenuFont, new Vector2(Config.ScreenCenterX, Config.SafeAreaTop + 64), "CONTROLS", c, 1f, ShaderSpriteBatch.Align.Center);
             batch.DrawString(Fonts.MenuFont, new Vector2(247, 145), "Next song", c, scale, ShaderSpriteBatch.Align.TopRight);
             batch.DrawString(Fonts.MenuFont, new Vector2(253, 246), "Music volume", c, scale, ShaderSpriteBatch.Align.TopRight);
             batch.DrawString(Fonts.MenuFont, new Vector2(296, 378), "Move fish", c, scale, ShaderSpriteBatch.Align.TopRight);

@@ -107,9 +107,9 @@ namespace FishHunter
             Config.device.Clear(Color.TransparentBlack);
 
             Map.Draw(GameObjectPool.SpriteBatch, WaterColor.pulserColor);
-            warpEffect.Draw(GameObjectPool.SpriteBatch, (Texture2D)warpMask, Map.GetMap, Vector2.Zero, WaterColor.pulserColor, 0.2f);
+            warpEffect.Draw(GameObjectPool.SpriteBatch, warpMask, Map.GetMap, Vector2.Zero, WaterColor.pulserColor, 0.2f);
             
-            effect.Draw(GameObjectPool.SpriteBatch, Map.GetMask,(Texture2D)backbuffer, Vector2.Zero, Color.SeaShell, 1.0f);
+            effect.Draw(GameObjectPool.SpriteBatch, Map.GetMask,backbuffer, Vector2.Zero, Color.SeaShell, 1.0f);
 
             blood.Draw();
             bubbleParticle.Draw();

@@ -59,8 +59,8 @@ namespace FishHunter
             Vector2 m = Vector2.Zero;
             m.X = 0.203125f; //26/128
             m.Y = 0.3611111f;// 26/72
-            pos.X = ((float)x )* m.X -130;
-            pos.Y = ((float)y )* m.Y -130;
+            pos.X = x * m.X -130;
+            pos.Y = y * m.Y -130;
             pos.Y = pos.Y * -1;
             return pos;
         }
