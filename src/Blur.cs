@@ -30,13 +30,13 @@ namespace FishHunter
             
             // Offsets are one texel of a 1280x720 target, matching the fixed size of the two
             // resolve textures, not the width and height passed in.
-            factor = new Vector2(1f / 1280f, 1f / 720f);
+            factor = new Vector2(1f / Config.ScreenWidth, 1f / Config.ScreenHeight);
 
             destRect = new Rectangle(0, 0, (int)width, (int)height);
             srcRect = new Rectangle(0, 0, (int)width, (int)height);
 
-            screenTexture = new ResolveTexture2D(device, 1280, 720, 0, Config.surfaceFormat);
-            blurTexHoriz = new ResolveTexture2D(device, 1280, 720, 0, Config.surfaceFormat);
+            screenTexture = new ResolveTexture2D(device, Config.ScreenWidth, Config.ScreenHeight, 0, Config.surfaceFormat);
+            blurTexHoriz = new ResolveTexture2D(device, Config.ScreenWidth, Config.ScreenHeight, 0, Config.surfaceFormat);
             blur = content.Load<Effect>("shaders/GaussianBlur");
             pixel = content.Load<Texture2D>("pixel");
             

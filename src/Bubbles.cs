@@ -47,7 +47,7 @@ namespace FishHunter
         public void AddBubble()
         {
             // Spawns just below the 720 screen bottom at a random X across 1280.
-            AddBubble(new Vector2(random.Next(1280), 784F), 0, false);
+            AddBubble(new Vector2(random.Next(Config.ScreenWidth), 784F), 0, false);
         }
 
         /// <summary>

@@ -245,7 +245,7 @@ namespace FishHunter
                     return true;
                 }
             }
-            index = (PlayerIndex)0;
+            index = PlayerIndex.One;
             return false;            
         }
 

@@ -114,7 +114,7 @@ namespace FishHunter
                     d.Speed * gt +
                     new Vector2((float)Math.Sin(d.Position.Y / d.Scale / 50), 0);
                 list[i] = d;
-                if (d.Position.Y > 720F)
+                if (d.Position.Y > Config.ScreenHeight)
                 {
                     list.RemoveAt(i);
                     // Stepping back after RemoveAt keeps the next element from being skipped.

@@ -36,7 +36,7 @@ namespace FishHunter {
             effect = Config.content.Load<Effect>("shaders/HDWater");
             // Sized to the 1280x720 back buffer so ResolveBackBuffer can copy into it.
             distortionMap = new ResolveTexture2D(Config.device, 
-                                                                1280, 720, 
+                                                                Config.ScreenWidth, Config.ScreenHeight, 
                                                                 0, Config.surfaceFormat);
             this.WaterMap = Config.content.Load<Texture2D>("Maps/caustic");
         }

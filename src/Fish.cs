@@ -124,7 +124,7 @@ namespace FishHunter
             {
                 // The fish starts on the right edge and swims left. With Layer 0 its Y falls in
                 // 75..644.
-                Position = new Vector2(1280, random.Next((570 - Layer * 90)) + 75 + Layer * 45);
+                Position = new Vector2(Config.ScreenWidth, random.Next((570 - Layer * 90)) + 75 + Layer * 45);
                 isTurning = false;
                 turnDir = -1.0f;
             }
@@ -280,7 +280,7 @@ namespace FishHunter
             // The fish is deactivated once its whole width has left the screen on the side it is
             // moving towards.
             if (turnDir < 0 && Position.X + GetWidth < 0 ||
-                turnDir > 0 && Position.X - GetWidth > 1280)
+                turnDir > 0 && Position.X - GetWidth > Config.ScreenWidth)
                 Active = false;
 
             tailMove.Update(gt);

@@ -751,9 +751,9 @@ namespace FishHunter
         {
             // Shadow grows darker and moves lower the deeper the fish is; example at Y=360: alpha
             // 75, shadow Y 627.8 minus 50 per layer.
-            shadow.SpriteColor.A = (byte)(150.0f * f.Position.Y / 720);
+            shadow.SpriteColor.A = (byte)(150.0f * f.Position.Y / Config.ScreenHeight);
             shadowPos.X = f.Position.X;
-            shadowPos.Y = 190.0f * (f.Position.Y / 720) + 532.8f;
+            shadowPos.Y = 190.0f * (f.Position.Y / Config.ScreenHeight) + 532.8f;
             shadowPos.Y -= f.Layer * 50;
             batch.Begin(SpriteBlendMode.Additive);
 

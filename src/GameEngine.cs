@@ -23,8 +23,8 @@ namespace FishHunter
             Content.RootDirectory = "Content";
             
             // Frame buffer size
-            graphics.PreferredBackBufferWidth = 1280;
-            graphics.PreferredBackBufferHeight = 720;
+            graphics.PreferredBackBufferWidth = Config.ScreenWidth;
+            graphics.PreferredBackBufferHeight = Config.ScreenHeight;
 
             // Fixed 1280x720 full screen; EffectWater and StateLogo also allocate their resolve
             // textures at this size.

@@ -135,7 +135,7 @@ namespace FishHunter
         {
             // Splits the safe width into four equal columns; with a left margin of 64 each column
             // is (1280 - 128) / 4 = 288 pixels.
-            float p = (1280 - Config.SafeAreaLeft * 2) / 4;
+            float p = (Config.ScreenWidth - Config.SafeAreaLeft * 2) / 4;
             Vector2 pos = new Vector2(Config.SafeAreaLeft, Config.SafeAreaBottom - 48);
             for (int i = 0; i < 4; i++)
             {

@@ -401,7 +401,7 @@ namespace FishHunter
 
                if (_index == PlyIndx)
                {
-                   MessagePool.AddInfoBar(1280, "GROW UP !", new Vector2(0f, 360f), new Vector2(0f, 360f), 0.2f, Color.White, true, 0f, true);
+                   MessagePool.AddInfoBar(Config.ScreenWidth, "GROW UP !", new Vector2(0f, Config.ScreenCenterY), new Vector2(0f, Config.ScreenCenterY), 0.2f, Color.White, true, 0f, true);
                }
            }
             GameObjectPool.Audio.PlaySound("levelup", 0.1f);
@@ -836,7 +836,7 @@ namespace FishHunter
                 if (!fatMessage && playerFish.BodyLength < 0.65f && !Multiplayer)
                 {
                     Vector2 p = new Vector2(0f, Config.SafeAreaTop + 64 + (64 * (int)PlyIndx));
-                    MessagePool.AddInfoBar(1280, Name + " is fat !", p, p, 1f, Color.Red, true, 0f, true);
+                    MessagePool.AddInfoBar(Config.ScreenWidth, Name + " is fat !", p, p, 1f, Color.Red, true, 0f, true);
                     fatMessage = true;
                     GameObjectPool.Audio.PlaySound("fart");
 
@@ -911,15 +911,15 @@ namespace FishHunter
                     // The collision rectangle is taken from the draw call, so collisions use the
                     // size of the last drawn frame.
                     playerFish.CollRect = sprites.CollRect;
-                    if (Position.X + (playerFish.CollRect.Width / 2) > 1280f)
+                    if (Position.X + (playerFish.CollRect.Width / 2) > Config.ScreenWidth)
                     {
-                        playerFish.Position.X = -((playerFish.CollRect.Width / 2) - (Position.X + (playerFish.CollRect.Width / 2) - 1280f));
+                        playerFish.Position.X = -((playerFish.CollRect.Width / 2) - (Position.X + (playerFish.CollRect.Width / 2) - Config.ScreenWidth));
                         sprites.DrawFishGlowed(batch, playerFish, isDeath, HasGlow, playerGlow);
                         playerFish.Position = lastPos;
                     }
                     else if (Position.X - (playerFish.CollRect.Width / 2) < 0f)
                     {
-                        playerFish.Position.X = 1280f + (playerFish.CollRect.Width / 2 - Math.Abs(Position.X - (playerFish.CollRect.Width / 2)));
+                        playerFish.Position.X = Config.ScreenWidth + (playerFish.CollRect.Width / 2 - Math.Abs(Position.X - (playerFish.CollRect.Width / 2)));
                         sprites.DrawFishGlowed(batch, playerFish, isDeath, HasGlow, playerGlow);
                         playerFish.Position = lastPos;
                     }

@@ -64,7 +64,7 @@ namespace FishHunter
             shadowColor = Color.Black;
             // Shader parameter is fixed to 1280x720 whatever the device's real back buffer size
             // is.
-            Vector2 viewport = new Vector2((float)1280, (float)720);
+            Vector2 viewport = new Vector2(Config.ScreenWidth, Config.ScreenHeight);
             shader.Parameters["ViewportSize"].SetValue(viewport);
         }
 

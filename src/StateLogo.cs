@@ -41,12 +41,12 @@ namespace FishHunter
             font = Config.content.Load<SpriteFont>("Fonts/SplashLogoFont");
 
             texture = new ResolveTexture2D(Config.device, 
-                              1280, 
-                              720, 
+                              Config.ScreenWidth, 
+                              Config.ScreenHeight, 
                               1, 
                               Config.surfaceFormat);
 
-            textPos = new Vector2(640, 360 );
+            textPos = Config.ScreenCenter;
 
             currentTimeSec = 0;
             spriteBatch = GameObjectPool.SpriteBatch;

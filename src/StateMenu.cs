@@ -55,7 +55,7 @@ namespace FishHunter
             bubbles = new Bubbles();
             // Fixed 1280x720 target that receives the fish and bubble layer, which is then drawn
             // again through the water effect.
-            backbuffer = new ResolveTexture2D(Config.device, 1280, 720, 1, Config.surfaceFormat);
+            backbuffer = new ResolveTexture2D(Config.device, Config.ScreenWidth, Config.ScreenHeight, 1, Config.surfaceFormat);
             ctrl = new ControllerPad(GameObjectPool.Game);
             // Background tint pulses between a red and a yellow shade.
             backColor = new Pulser();
@@ -195,7 +195,7 @@ namespace FishHunter
             {
                 navigation.Draw(batch);
                 batch.BeginFont(true);
-                batch.DrawString(Fonts.MenuFont, new Vector2(Config.ScreenCenterX, 360), "TRIAL VERSION", 
+                batch.DrawString(Fonts.MenuFont, new Vector2(Config.ScreenCenterX, Config.ScreenCenterY), "TRIAL VERSION", 
                     Color.WhiteSmoke, 0.7f, ShaderSpriteBatch.Align.Center);
                 batch.End();
             }

@@ -110,12 +110,12 @@ namespace FishHunter
             // for all play states.
             if (backbuffer == null)
             {
-                backbuffer = new ResolveTexture2D(Config.device, 1280, 720, 1, Config.surfaceFormat);
+                backbuffer = new ResolveTexture2D(Config.device, Config.ScreenWidth, Config.ScreenHeight, 1, Config.surfaceFormat);
             }
 
             if (warpMask == null)
             {
-                warpMask = new ResolveTexture2D(Config.device, 1280, 720, 1, Config.surfaceFormat);
+                warpMask = new ResolveTexture2D(Config.device, Config.ScreenWidth, Config.ScreenHeight, 1, Config.surfaceFormat);
             }
 
 

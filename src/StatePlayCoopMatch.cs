@@ -80,7 +80,7 @@ namespace FishHunter
                         _player.KillEffect(blood);
                         GameObjectPool.Audio.PlaySound("playerdeath",0.5f);
                         _player.KillPlayer();
-                        MessagePool.AddInfoBar(1280, _player.Name + " is dead !",
+                        MessagePool.AddInfoBar(Config.ScreenWidth, _player.Name + " is dead !",
                                                         new Vector2(0, Config.ScreenCenterY),
                                                         new Vector2(0, Config.ScreenCenterY), 0.6f, Color.Red, true, 1f, true);
                     }

@@ -74,9 +74,9 @@ namespace FishHunter
 
             CoopMode    = false;
 
-            joinBar = MessagePool.AddInfoBar(1280, "PRESS A TO JOIN",
-                                            new Vector2(0, 360),
-                                            new Vector2(0, 360),
+            joinBar = MessagePool.AddInfoBar(Config.ScreenWidth, "PRESS A TO JOIN",
+                                            new Vector2(0, Config.ScreenCenterY),
+                                            new Vector2(0, Config.ScreenCenterY),
                                              Countdown, Color.White, true, 0, false);
             // The join bar stays paused until two players have joined, so its timer and countdown
             // text do not run before that.
@@ -497,7 +497,7 @@ namespace FishHunter
                             _player.KillPlayer();
                             if (_player.LivesCount == 0)
                             {
-                                MessagePool.AddInfoBar(1280, _player.Name + " is eliminated !",
+                                MessagePool.AddInfoBar(Config.ScreenWidth, _player.Name + " is eliminated !",
                                                                     new Vector2(0, Config.ScreenCenterY),
                                                                     new Vector2(0, Config.ScreenCenterY), 0.6f, Color.Red,true,0.25f, true);
                                 GameObjectPool.Audio.PlaySound("playerdeath",0.5f);
@@ -544,7 +544,7 @@ namespace FishHunter
                             GameObjectPool.Audio.PlaySound("p2pkill");
                             if (player[i].LivesCount == 0)
                             {
-                                MessagePool.AddInfoBar(1280, player[i].Name + " is eliminated !",
+                                MessagePool.AddInfoBar(Config.ScreenWidth, player[i].Name + " is eliminated !",
                                                                     new Vector2(0, Config.ScreenCenterY),
                                                                     new Vector2(0, Config.ScreenCenterY), 0.6f, Color.Red, true, 0.25f, true);
                                 GameObjectPool.Audio.PlaySound("playerdeath",0.5f);

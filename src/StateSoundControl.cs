@@ -81,7 +81,7 @@ namespace FishHunter
                     }
                     catch(Exception e)
                     {
-                        MessagePool.AddInfoBar(960, "Save failed. Try another device.", new Vector2(160f, 360f), new Vector2(160f, 360f), 5f, Color.Red, true, 0f, false);
+                        MessagePool.AddInfoBar(960, "Save failed. Try another device.", new Vector2(160f, Config.ScreenCenterY), new Vector2(160f, Config.ScreenCenterY), 5f, Color.Red, true, 0f, false);
                         // On failure the device is marked not ready and the request is kept set,
                         // so the save retries once a new device is chosen.
                         GameObjectPool.DeviceReady = false;
@@ -98,7 +98,7 @@ namespace FishHunter
                         GameObjectPool.LoadData = false;
                     }catch (Exception e)
                     {
-                        MessagePool.AddInfoBar(960, "Load failed. Try another device.", new Vector2(160f, 360f), new Vector2(160f, 360f), 5f, Color.Red, true, 0f, false);
+                        MessagePool.AddInfoBar(960, "Load failed. Try another device.", new Vector2(160f, Config.ScreenCenterY), new Vector2(160f, Config.ScreenCenterY), 5f, Color.Red, true, 0f, false);
                         GameObjectPool.DeviceReady = false;
                         GameObjectPool.LoadData = true;
                     }

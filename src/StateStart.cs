@@ -50,7 +50,7 @@ namespace FishHunter
 
             // Fixed 1280x720 target that receives the fish layer each frame before the water
             // effect distorts it.
-            backbuffer = new ResolveTexture2D(Config.device, 1280, 720, 1, Config.surfaceFormat);
+            backbuffer = new ResolveTexture2D(Config.device, Config.ScreenWidth, Config.ScreenHeight, 1, Config.surfaceFormat);
 
             ctrl = new ControllerPad(GameObjectPool.Game);
 

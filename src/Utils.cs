@@ -78,11 +78,11 @@ namespace FishHunter
         public static Vector2 calcParticleOffset(Vector2 mapOffset)
         {
             Vector2 offset = Vector2.Zero;
-            offset.X = 1280;
+            offset.X = Config.ScreenWidth;
             offset.X = mapOffset.X / offset.X;
             offset.X = 130.0f * offset.X;
 
-            offset.Y = 720;
+            offset.Y = Config.ScreenHeight;
             offset.Y = mapOffset.Y / offset.Y;
             offset.Y = 130.0f * offset.Y*-1;
 
